@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public static class CrossPromoManager
+{
+	public static bool ShowCatalog(string entryName)
+	{
+		// Always reports success once the shelf is requested.
+		TTCommon.Instance.ShowAppShelf("moreApps");
+		return true;
+	}
+}
