@@ -66,7 +66,7 @@ public class CollectionDataManager : ItemRescueSingletonBehaviour
         if (collections == null || collections.Count == 0)
             _currentDefinitionsTimestamp = -1L;
 
-        var collectionsLoaderRoutine = TTCommon.StartSGFCoroutine(this.LoadDefinitions<Collection>(CollectionsDefinitionsFileKey, _currentDefinitionsTimestamp));
+        var collectionsLoaderRoutine = TTCommon.StartSGFCoroutine<DefinitionFileData<Collection>>(this.LoadDefinitions<Collection>(CollectionsDefinitionsFileKey, _currentDefinitionsTimestamp));
         yield return collectionsLoaderRoutine.WaitForCompletion();
 
         try

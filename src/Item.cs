@@ -20,4 +20,8 @@ public class Item {
 	public Collection collection;
 	public Rarity rarity;
 	public int coinAmountPaid = 0;
+
+	public RarityType GetLowestRarityType() {
+		return RarityDataManager.GetLowestRarityOfItem(this);
+	}
 }

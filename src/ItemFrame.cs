@@ -87,6 +87,16 @@ public class ItemFrame : MonoBehaviour {
 		frame.SetActive (false);
 	}
 
+	public void HideItem () {
+		item2Parent.gameObject.SetActive (false);
+	}
+
+	/// <summary>
+	/// The frame shows no text of its own: its bar carries the progress.
+	/// </summary>
+	public void UpdateText () {
+	}
+
 	public void ShowRescueIndicator() {
 		if(rescueIndicator == null) {
 			return;

@@ -251,7 +251,7 @@ public class MatchController : MonoBehaviour
 		bool powerupAvailablePopupShown = false;
 
 		// Powerups
-		ushort itemCount = CollectionManager.GetTotalItemCount();
+		int itemCount = CollectionManager.GetTotalItemCount();
 		if (itemCount >= GameVariablesManager.GetManager().GetValueOrDefault<int>(GameVariableID.Match_MinItemsBeforePowerups, 8))
 		{
 			powerupPanel.SetActive(true);
@@ -431,7 +431,7 @@ public class MatchController : MonoBehaviour
 				popup.Show(nearRareItem);
 				// This polls every frame. Coroutine frames keep coming while timeScale is 0,
 				// because a null yield does not depend on game time.
-				while (!popup.GetStatus(out userChoice))
+				while (!popup.GetStatus(ref userChoice))
 				{
 					yield return null;
 				}
@@ -584,12 +584,12 @@ public class MatchController : MonoBehaviour
 			{
 				int count = PlayerPrefs.GetInt("DistinctItemCount", 0);
 				
-				TTCommon.LogEvent("Distinct_Items_Won", new string[]{"Unique_Items", (++count).ToString()}); // do NOT want String.Format here, hurts perf
+				TTCommon.LogEvent("Distinct_Items_Won", false, new string[]{"Unique_Items", (++count).ToString()}); // do NOT want String.Format here, hurts perf
 				PlayerPrefs.SetInt("DistinctItemCount", count);
 				PlayerPrefs.Save();
 			}
 			
-			TTCommon.LogEvent("ItemsCollected_" + rescuedInfo.item.key, new string[]{"Collected_Time", old.ToString()}); // do NOT want String.Format here, hurts perf
+			TTCommon.LogEvent("ItemsCollected_" + rescuedInfo.item.key, false, new string[]{"Collected_Time", old.ToString()}); // do NOT want String.Format here, hurts perf
 			// Collect item
 			CollectionManager.SetItemCount(rescuedInfo.item, CollectionManager.GetItemCount(rescuedInfo.item) + rescuedInfo.item.rewardXP);
 			// Per-item rewards are promised here, and the all-four bonus is promised separately

@@ -169,7 +169,7 @@ public class TTCommon : MonoBehaviour {
 		
 		PsdkSingleton<PsdkEventSystem>.Instance.onShownEvent -= HandleShownEvent;
 		PsdkSingleton<PsdkEventSystem>.Instance.onClosedEvent -= HandleClosedEvent;
-		PsdkSingleton<PsdkEventSystem>.Instance.onConfigurationLoaded -= HandleConfigurationLoaded;
+		PsdkSingleton<PsdkEventSystem>.Instance.onConfigurationLoadedEvent -= HandleConfigurationLoaded;
 		PsdkSingleton<PsdkEventSystem>.Instance.onLocationFailedEvent -= HandleLocationFailed;
 		PsdkSingleton<PsdkEventSystem>.Instance.onLocationLoadedEvent -= HandleLocationLoaded;
 		

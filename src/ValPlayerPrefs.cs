@@ -7,7 +7,7 @@ using UnityEngine;
 /// A PlayerPrefs wrapper that always encrypts keys; values are encrypted only when
 /// doValueEncryption is on.
 /// </summary>
-internal class EncPlayerPrefs
+internal class ValPlayerPrefs
 {
     static readonly byte[] KeyArray = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY!");
     static bool doValueEncryption = false;

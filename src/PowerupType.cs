@@ -1,0 +1,8 @@
+public enum PowerupType
+{
+	BOMB,
+	RESCUE,
+	SHUFFLE,
+	TIME,
+	Unknown
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Mu and every later value are blocks, which a match next to them removes.
+/// </summary>
+public enum SquareType
+{
+	None,
+	Normal,
+	Mu
+}

@@ -1,0 +1,84 @@
+// Stand-ins for the device's services: Android permissions (the user's answer is set by the
+// host), display metrics, the store's rating prompt, and ParticleScaler's fields.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AndroidPermissionsWrapper
+{
+	public delegate void PermissionsResult(string[] permissions, bool[] isGranted);
+
+	public static bool userGrants = true;
+	static AndroidPermissionsWrapper instance;
+	HashSet<string> granted = new HashSet<string>();
+
+	public event PermissionsResult OnRequestPermissionsResultEvent;
+
+	public static AndroidPermissionsWrapper Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new AndroidPermissionsWrapper();
+			}
+			return instance;
+		}
+	}
+
+	public bool CheckSelfPermission(string permission)
+	{
+		return granted.Contains(permission);
+	}
+
+	public void RequestPermissions(string[] permissions)
+	{
+		bool[] answers = new bool[permissions.Length];
+		for (int i = 0; i < permissions.Length; i++)
+		{
+			answers[i] = userGrants;
+			if (userGrants)
+			{
+				granted.Add(permissions[i]);
+			}
+		}
+		Host.After(0.2f, delegate()
+		{
+			if (OnRequestPermissionsResultEvent != null)
+			{
+				OnRequestPermissionsResultEvent(permissions, answers);
+			}
+		});
+	}
+}
+
+public static class DisplayMetricsAndroid
+{
+	public static float Density
+	{
+		get { return 2f; }
+	}
+}
+
+public static class RateUsManager
+{
+	public static int shown;
+
+	public static void ShowPopup()
+	{
+		shown++;
+		Host.log("rate us: prompt shown");
+	}
+}
+
+public class ParticleScaler : MonoBehaviour
+{
+	public float particleScale = 1f;
+	public bool alsoScaleGameobject;
+}
+
+namespace Raldebex.Common.Utility
+{
+	internal static class Unused
+	{
+	}
+}
