@@ -33,6 +33,7 @@ public static class Program
 		}
 		Player.Start(data, seed, true);
 		Commands.Run(Console.In);
+		UnityEngine.Host.Quit();
 		return 0;
 	}
 }

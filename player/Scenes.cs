@@ -10,6 +10,7 @@ public static class Scenes
 		Host.RegisterScene(0, "Boot", Boot);
 		Host.RegisterScene(1, "Loading", Loading);
 		Host.RegisterScene(2, "Game", Game);
+		Prefabs.Register();
 		foreach (string atlas in new string[] { "LargeUIAtlas", "TileAtlas", "UIAtlas" })
 		{
 			string name = atlas;

@@ -1,8 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// One pooled coin of CoinDisplay, flying along a curve and carrying its value.
+/// </summary>
 public class Coin : MonoBehaviour
 {
-	// Filled by the issue "Game state layer".
 	public bool animating;
 	public float timeElapsed;
 	public float duration;

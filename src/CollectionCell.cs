@@ -29,9 +29,19 @@ public class CollectionCell : MonoBehaviour {
 	}
 
 	public void LowerLockedSpritesAlpha() {
+		SetLockedSpritesAlpha( 0.4f );
 	}
 
 	public void ResetLockedSpritesAlpha() {
+		SetLockedSpritesAlpha( 1f );
+	}
+
+	private void SetLockedSpritesAlpha( float alpha ) {
+		foreach( tk2dBaseSprite sprite in locked.GetComponentsInChildren<tk2dBaseSprite>( true ) ){
+			Color color = sprite.color;
+			color.a = alpha;
+			sprite.color = color;
+		}
 	}
 
 	public void LoadCollection( Collection _collection ){

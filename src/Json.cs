@@ -32,7 +32,9 @@ public static class Json
 
 	public static string Encode(object value)
 	{
-		return JsonSerializer.Serialize(value);
+		JsonSerializerOptions options = new JsonSerializerOptions();
+		options.IncludeFields = true;
+		return JsonSerializer.Serialize(value, options);
 	}
 
 	/// <summary>

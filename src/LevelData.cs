@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 
+/// <summary>
+/// The current level's goals and the moves it has left.
+/// </summary>
 public class LevelData
 {
-	// Filled by the issue "Game state layer".
 	public static List<Mission> requestMissions = new List<Mission>();
 	public static int limitAmount;
 }

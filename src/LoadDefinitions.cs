@@ -19,6 +19,8 @@ public class LoadDefinitions : LoadProgress
 	{
 		startTime = Time.realtimeSinceStartup;
 
+		NotificationManager.Init();
+
 		StartCoroutine (LoadRarities ());
 		StartCoroutine (LoadGameVariables ());
 		StartCoroutine (LoadCollections ());

@@ -19,6 +19,9 @@ public class NotificationManager : ItemRescueSingletonBehaviour
 
     private bool canRegisterNotifications = false;
 
+    // A progress notification comes a day after the game went to the background.
+    private const int NotificationDelay = 24 * 60 * 60;
+
 
     //////////////////////////////////////////////////////////////////
     // Static interface
@@ -53,6 +56,18 @@ public class NotificationManager : ItemRescueSingletonBehaviour
     }
     
 
+    void OnApplicationPause(bool paused)
+    {
+        if (paused)
+        {
+            AppBackgrounded();
+        }
+        else
+        {
+            AppForegrounded();
+        }
+    }
+
     void AppBackgrounded()
     {
         RegisterNotifications();
@@ -73,6 +88,7 @@ public class NotificationManager : ItemRescueSingletonBehaviour
 
     private void CancelNotifications()
     {
+        LocalNotifications.CancelAll();
     }
 
     private void RegisterNotifications()
@@ -101,6 +117,12 @@ public class NotificationManager : ItemRescueSingletonBehaviour
                 // Rescues still needed for this locked collection, compared with the threshold.
                 if (collection.requiredRescues - itemCount < minItemCount)
                 {
+                    // Worded as the collection's locked cell words it.
+                    int itemsNeeded = collection.requiredRescues - itemCount;
+                    if (itemsNeeded > 0)
+                    {
+                        LocalNotifications.Schedule(i, collection.name, "RESCUE " + itemsNeeded + " MORE " + (itemsNeeded == 1 ? "PET" : "PETS") + " TO UNLOCK", NotificationDelay);
+                    }
                 }
             }
         }

@@ -2,9 +2,11 @@ using System.Collections.Generic;
 
 public class PlayerItemManager
 {
-	// Filled by the issue "Game state layer".
+	/// <summary>
+	/// Every item the player has rescued at least once.
+	/// </summary>
 	public static List<Item> GetCollectedItems()
 	{
-		return new List<Item>();
+		return CollectionDataManager.GetAllItems().FindAll(delegate(Item item) { return CollectionManager.GetItemCount(item) > 0; });
 	}
 }

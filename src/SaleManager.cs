@@ -1,13 +1,15 @@
+/// <summary>
+/// Sales on the store's units. None runs: a free bush stays free and no unit is featured.
+/// </summary>
 public class SaleManager
 {
-	// Filled by the issue "Game state layer".
 	public static bool FreeBushClicked()
 	{
-		return false;
+		return true;
 	}
 
 	public static string FeaturedUnit()
 	{
-		return null;
+		return string.Empty;
 	}
 }

@@ -1,22 +1,37 @@
 using UnityEngine;
 
+/// <summary>
+/// One step's panel of the first-run tutorial; a tap on it raises tutorialPanelClicked with the
+/// step's id.
+/// </summary>
 public class TutorialPanel : MonoBehaviour
 {
 	public delegate void TutorialPanelClicked(string tutorial);
 
 	public TutorialPanelClicked tutorialPanelClicked;
 
-	// Filled by the issue "Game state layer".
+	public string tutorialId;
+
 	public void Show()
 	{
+		gameObject.SetActive(true);
 	}
 
 	public void Hide()
 	{
+		gameObject.SetActive(false);
 	}
 
 	public bool IsVisible()
 	{
-		return false;
+		return gameObject.activeInHierarchy;
+	}
+
+	void OnClick()
+	{
+		if (tutorialPanelClicked != null)
+		{
+			tutorialPanelClicked(tutorialId);
+		}
 	}
 }

@@ -1,15 +1,28 @@
 using System.Collections;
 using UnityEngine;
 
+/// <summary>
+/// A row of white tiles in the start popup's animation: they pop away one after another.
+/// </summary>
 public class WhiteTileRow : MonoBehaviour
 {
-	// Filled by the issue "Game state layer".
+	public GameObject[] tiles = new GameObject[0];
+
 	public void Reset()
 	{
+		foreach (GameObject tile in tiles)
+		{
+			tile.transform.localScale = Vector3.one;
+		}
 	}
 
 	public IEnumerator Animate()
 	{
-		yield break;
+		foreach (GameObject tile in tiles)
+		{
+			TweenScale.Begin(tile, 0.1f, Vector3.zero);
+			yield return new WaitForSeconds(0.05f);
+		}
+		yield return new WaitForSeconds(0.1f);
 	}
 }

@@ -25,4 +25,23 @@ public static class Session
 		log.Clear();
 		Host.errors.Clear();
 	}
+
+	/// <summary>
+	/// A new player: no saved prefs, nothing registered by an earlier test.
+	/// </summary>
+	public static void Start()
+	{
+		Boot();
+		PlayerPrefs.DeleteAll();
+		PlayerPrefs.Save();
+		CollectionManager.ClearCache();
+		CoinDisplay.storeBlockers.Clear();
+		LocalNotifications.CancelAll();
+		Time.timeScale = 1;
+	}
+
+	public static bool Logged(string line)
+	{
+		return log.Contains(line);
+	}
 }

@@ -1,5 +1,6 @@
 // Stand-ins for the device's services: Android permissions (the user's answer is set by the
-// host), display metrics, the store's rating prompt, and ParticleScaler's fields.
+// host), display metrics, the store's rating prompt, ParticleScaler's fields, and local
+// notifications, which are kept and never shown.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -80,5 +81,23 @@ namespace Raldebex.Common.Utility
 {
 	internal static class Unused
 	{
+	}
+}
+
+/// <summary>
+/// The device's local notifications: what is scheduled stays in Pending until cancelled.
+/// </summary>
+public static class LocalNotifications
+{
+	public static List<string> Pending = new List<string>();
+
+	public static void Schedule(int id, string title, string message, int delaySeconds)
+	{
+		Pending.Add(id + ": " + title + ": " + message + " (in " + delaySeconds + " s)");
+	}
+
+	public static void CancelAll()
+	{
+		Pending.Clear();
 	}
 }

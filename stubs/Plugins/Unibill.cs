@@ -27,6 +27,7 @@ public static class Unibiller
 {
 	public static Action<PurchaseFailedEvent> onPurchaseFailed;
 	public static Action<PurchaseEvent> onPurchaseCompleteEvent;
+	public static Action<PurchasableItem> onPurchaseCancelled;
 	public static Action<bool> onTransactionsRestored;
 
 	static List<PurchasableItem> items;

@@ -171,8 +171,15 @@ namespace UnityEngine
 			scheduled.Add(p);
 		}
 
+		/// <summary>
+		/// The app goes to the background (saving the prefs, as Unity does) or comes back.
+		/// </summary>
 		public static void Pause(bool paused)
 		{
+			if (paused)
+			{
+				PlayerPrefs.Save();
+			}
 			foreach (Component c in LiveComponents(true))
 			{
 				if (c is MonoBehaviour)
@@ -180,6 +187,18 @@ namespace UnityEngine
 					Call(c, "OnApplicationPause", paused);
 				}
 			}
+		}
+
+		public static void Quit()
+		{
+			foreach (Component c in LiveComponents(true))
+			{
+				if (c is MonoBehaviour)
+				{
+					Call(c, "OnApplicationQuit", null);
+				}
+			}
+			PlayerPrefs.Save();
 		}
 
 		public static void SetScreen(int width, int height)
