@@ -41,9 +41,121 @@ public static class Commands
 			case "show":
 				Host.log(Show(words.Length > 1 ? Find(words[1]) : null).TrimEnd());
 				break;
+			case "tap":
+				Tap(Find(words[1]));
+				break;
+			case "drag":
+				Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])));
+				break;
+			case "back":
+				Input.PressKey(KeyCode.Escape);
+				Host.Step();
+				break;
+			case "pause":
+			case "resume":
+				Host.Pause(words[0] == "pause");
+				break;
+			case "rotate":
+				Host.Rotate(words[1] == "landscape");
+				Host.Step();
+				break;
+			case "board":
+				Host.log(Board());
+				break;
+			case "swipe":
+				Swipe(int.Parse(words[1]), int.Parse(words[2]), words[3], words.Length > 4 ? int.Parse(words[4]) : 1);
+				break;
+			case "offline":
+			case "online":
+				Host.SetReachability(words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
+				break;
 			default:
 				throw new ArgumentException("unknown command");
 		}
+	}
+
+	static float Number(string word)
+	{
+		return float.Parse(word, CultureInfo.InvariantCulture);
+	}
+
+	public static void Tap(GameObject target)
+	{
+		UICamera.Press(target);
+		Host.Step();
+		UICamera.Release(target);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// Press, then the finger moves by delta screen pixels over ten frames, then release.
+	/// </summary>
+	public static void Drag(GameObject target, Vector2 delta)
+	{
+		UICamera.Press(target);
+		Host.Step();
+		for (int i = 0; i < 10; i++)
+		{
+			UICamera.Drag(target, delta / 10f);
+			Host.Step();
+		}
+		UICamera.Release(target);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// The match board, top row first, each tile by its type's first two letters.
+	/// </summary>
+	public static string Board()
+	{
+		if (Map.Instance == null)
+		{
+			throw new ArgumentException("no match board");
+		}
+		StringBuilder text = new StringBuilder();
+		for (int row = Map.maxRow - 1; row >= 0; row--)
+		{
+			text.Append(row);
+			for (int col = 0; col < Map.maxCol; col++)
+			{
+				MatchItem item = Map.Instance.GetSquare(row, col).item;
+				text.Append(' ').Append(item == null ? ".." : item.type.ToString().Substring(0, 2));
+			}
+			text.Append('\n');
+		}
+		return text.ToString().TrimEnd();
+	}
+
+	/// <summary>
+	/// Drags the tile at (row, col) by count squares; row 0 is the bottom row.
+	/// </summary>
+	public static void Swipe(int row, int col, string direction, int count)
+	{
+		Square square = Map.Instance.GetSquare(row, col);
+		if (square == null || square.item == null)
+		{
+			throw new ArgumentException("no tile at " + row + " " + col);
+		}
+		Vector2 step;
+		switch (direction)
+		{
+			case "up":
+				step = new Vector2(0, 1);
+				break;
+			case "down":
+				step = new Vector2(0, -1);
+				break;
+			case "left":
+				step = new Vector2(-1, 0);
+				break;
+			case "right":
+				step = new Vector2(1, 0);
+				break;
+			default:
+				throw new ArgumentException("direction is up, down, left or right");
+		}
+		float pixels = Map.SQUARE_WIDTH * Screen.height / (2f * Camera.main.orthographicSize) * Map.Instance.itemParent.lossyScale.x;
+		Drag(square.item.itemObject.gameObject, step * (count * pixels));
 	}
 
 	/// <summary>

@@ -24,7 +24,7 @@ public static class Player
 		{
 			Host.Step();
 			tk2dUIProgressBar bar = UnityEngine.Object.FindObjectOfType<tk2dUIProgressBar>();
-			if (showLoading && bar != null && bar.Value != shown)
+			if (showLoading && bar != null && bar.Value != shown && Application.loadedLevelName == "Loading")
 			{
 				shown = bar.Value;
 				Host.log("loading: " + Mathf.RoundToInt(shown * 100) + "%");

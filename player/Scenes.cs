@@ -35,12 +35,14 @@ public static class Scenes
 		new GameObject("AndroidResolutionHack").AddComponent<AndroidResolutionHack>();
 	}
 
-	static void Camera()
+	public static GameObject Camera()
 	{
 		GameObject camera = new GameObject("Camera");
 		camera.tag = "MainCamera";
+		camera.transform.localPosition = new Vector3(0, 0, -100);
 		camera.AddComponent<Camera>().orthographicSize = 512;
 		camera.AddComponent<UICamera>();
+		return camera;
 	}
 
 	static void Loading()
@@ -57,6 +59,6 @@ public static class Scenes
 
 	static void Game()
 	{
-		Camera();
+		GameScene.Create();
 	}
 }

@@ -12,7 +12,8 @@ public class BootTests
 		Session.Boot();
 
 		Assert.Equal("Game", Application.loadedLevelName);
-		Assert.Equal(10, CollectionDataManager.GetAllCollections().Count);
+		Assert.Equal(38, CollectionDataManager.GetAllItems().Count);
+		Assert.True(RarityDataManager.LookupItem("MYSTERY").collection.hideInStickerbook);
 		Item skirt = RarityDataManager.LookupItem("SPRING_SKIRT");
 		Assert.Equal("SPRING", skirt.collection.key);
 		Assert.Equal(RarityType.Rare, RarityDataManager.GetLowestRarityOfItem(RarityDataManager.LookupItem("HORSE_3")));

@@ -7,7 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One engine for the whole run: the player's boot scene is loaded once, as the program does.
+/// One engine for the whole run: the player's boot scene is loaded once, as the program does; each
+/// test then starts from a new player's saved data and a freshly loaded game scene.
 /// </summary>
 public static class Session
 {
@@ -27,7 +28,8 @@ public static class Session
 	}
 
 	/// <summary>
-	/// A new player: no saved prefs, nothing registered by an earlier test.
+	/// A new player: no saved prefs, nothing registered by an earlier test, the game scene loaded
+	/// afresh.
 	/// </summary>
 	public static void Start()
 	{
@@ -36,8 +38,73 @@ public static class Session
 		PlayerPrefs.Save();
 		CollectionManager.ClearCache();
 		CoinDisplay.storeBlockers.Clear();
+		typeof(SaleTimerDisplay).GetField("saleHiders", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, new List<object>());
 		LocalNotifications.CancelAll();
 		Time.timeScale = 1;
+		Host.Rotate(false);
+		Host.SetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+		UnityEngine.Random.InitState(1);
+		Load();
+	}
+
+	/// <summary>
+	/// Loads the game scene afresh, as a restart of the app does, and runs its first frames.
+	/// </summary>
+	public static void Load()
+	{
+		Host.Pause(true);
+		StoreManager.purchaseComplete = null;
+		StoreManager.purchaseFailed = null;
+		StoreManager.purchaseCancelled = null;
+		StoreManager.storeVisited = null;
+		StoreManager.storeVisitFailed = null;
+		PowerupManager.valueUpdated = null;
+		PowerupManager.powerupSpent = null;
+		Host.SetDataPath(Application.persistentDataPath);
+		CollectionManager.ClearCache();
+		Application.LoadLevel("Game");
+		Host.Run(1f);
+		Host.errors.Clear();
+	}
+
+	/// <summary>
+	/// A player past the tutorial, in the game scene.
+	/// </summary>
+	public static void Play()
+	{
+		Start();
+		FinishTutorial();
+		Load();
+	}
+
+
+	public static void FinishTutorial()
+	{
+		TutorialManager.SetCurrentTutorial("End", false);
+		TutorialManager.SetFinishedTutorial();
+	}
+
+	public static void Collect(int count, params string[] keys)
+	{
+		foreach (string key in keys)
+		{
+			CollectionManager.SetItemCount(RarityDataManager.LookupItem(key), count);
+		}
+	}
+
+	public static GameObject Find(string path)
+	{
+		return Commands.Find(path);
+	}
+
+	public static void Tap(string path)
+	{
+		Commands.Tap(Find(path));
+	}
+
+	public static T Screen<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
 	public static bool Logged(string line)

@@ -10,8 +10,20 @@ namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
+		static List<Camera> enabledCameras = new List<Camera>();
+
 		[SerializeField]
 		float size = 5f;
+
+		void OnEnable()
+		{
+			enabledCameras.Add(this);
+		}
+
+		void OnDisable()
+		{
+			enabledCameras.Remove(this);
+		}
 
 		public float orthographicSize
 		{
@@ -28,11 +40,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (Component c in Host.LiveComponents(false))
+				foreach (Camera c in enabledCameras)
 				{
-					if (c is Camera && c.tag == "MainCamera")
+					if (c.tag == "MainCamera")
 					{
-						return (Camera)c;
+						return c;
 					}
 				}
 				return null;

@@ -732,6 +732,7 @@ namespace UnityEngine
 			try
 			{
 				copy = CloneTree(original, null, map);
+				copy.name = original.name + "(Clone)";
 				foreach (KeyValuePair<Object, Object> pair in map)
 				{
 					if (pair.Key is Component)
