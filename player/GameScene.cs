@@ -207,6 +207,7 @@ public static class GameScene
 		{
 			Button("ContinueButton", overlay.gameObject, overlay, "Hide");
 			overlay.coinCountUp = CountUp(overlay.gameObject);
+			overlay.coinReward = overlay.coinCountUp.GetComponent<tk2dTextMesh>();
 			overlay.spinningCoin = SpinningCoin(overlay.gameObject);
 			overlay.itemLocations = new Transform[4];
 			for (int i = 0; i < 4; i++)
@@ -226,6 +227,7 @@ public static class GameScene
 		{
 			GameObject go = overlay.gameObject;
 			overlay.coinCountUp = CountUp(go);
+			overlay.coinReward = overlay.coinCountUp.GetComponent<tk2dTextMesh>();
 			overlay.spinningCoin = SpinningCoin(go);
 			overlay.nextButton = Button("NextButton", go, overlay, "NextClicked").gameObject;
 			overlay.addToCollectionButton = Button("AddToCollectionButton", go, overlay, "AddToCollectionClicked").gameObject;

@@ -402,8 +402,8 @@ public class ItemRescuedOverlay : MonoBehaviour
 			}
 		}
 		
-		// particles stays null for RarityType.None or any rarity not listed above.
-		for (int i = 0; i < particles.Length; i++) {
+		// An item of no listed rarity, as the money bag, has no fireworks.
+		for (int i = 0; particles != null && i < particles.Length; i++) {
 			// Deactivating then reactivating restarts the system so the new start delay applies.
 			particles [i].gameObject.SetActive (false);
 			particles [i].startDelay = UnityEngine.Random.Range (minDelay, maxDelay);

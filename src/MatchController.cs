@@ -120,8 +120,8 @@ public class MatchController : MonoBehaviour
 	{
 		if (paused)
 		{
-			ApplicationWillBackground();
 			ApplicationBackgrounded();
+			ApplicationWillBackground();
 		}
 	}
 	

@@ -34,13 +34,12 @@ public static class Session
 	public static void Start()
 	{
 		Boot();
+		Host.LoadScene(2);
 		PlayerPrefs.DeleteAll();
 		PlayerPrefs.Save();
-		CollectionManager.ClearCache();
 		CoinDisplay.storeBlockers.Clear();
 		typeof(SaleTimerDisplay).GetField("saleHiders", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, new List<object>());
 		LocalNotifications.CancelAll();
-		Time.timeScale = 1;
 		Host.Rotate(false);
 		Host.SetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
 		UnityEngine.Random.InitState(1);
@@ -48,7 +47,8 @@ public static class Session
 	}
 
 	/// <summary>
-	/// Loads the game scene afresh, as a restart of the app does, and runs its first frames.
+	/// A restart of the app: it goes to the background, then the game scene loads afresh from the
+	/// saved prefs and runs its first second.
 	/// </summary>
 	public static void Load()
 	{
@@ -62,7 +62,8 @@ public static class Session
 		PowerupManager.powerupSpent = null;
 		Host.SetDataPath(Application.persistentDataPath);
 		CollectionManager.ClearCache();
-		Application.LoadLevel("Game");
+		Time.timeScale = 1;
+		Host.LoadScene(2);
 		Host.Run(1f);
 		Host.errors.Clear();
 	}
@@ -76,7 +77,6 @@ public static class Session
 		FinishTutorial();
 		Load();
 	}
-
 
 	public static void FinishTutorial()
 	{
