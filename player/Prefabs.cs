@@ -125,6 +125,8 @@ public static class Prefabs
 				f.saveButton = GameScene.Button("SaveButton", f.gameObject, f, "SaveToCameraRoll").gameObject;
 				f.unableToSavePopup = GameScene.Popup("UnableToSavePopup", f.gameObject, f, "HideUnableToSavePopup");
 				f.savingOverlay = GameScene.Popup("SavingOverlay", f.gameObject, null, null);
+				f.completedSetRewardMessage = GameScene.Obj("CompletedSetRewardMessage", f.gameObject, 0, 0);
+				GameScene.Button("CollectButton", f.completedSetRewardMessage, f, "Close");
 			});
 			frame.completedSetRewardMessage.SetActive(false);
 			frame.reward.SetActive(false);

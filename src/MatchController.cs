@@ -596,6 +596,7 @@ public class MatchController : MonoBehaviour
 			// further down.
 			CoinManager.AddPromised(rescuedInfo.reward);
 		}
+		CollectionManager.UpdateUnlockStatus();
 		
 		// block the collection button
 		CoinDisplay.AddStoreBlocker(this);

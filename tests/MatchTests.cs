@@ -5,28 +5,6 @@ using Xunit;
 
 public class MatchTests
 {
-	/// <summary>
-	/// A round set up as the item park hands it on: a frame per item, then the start popup runs
-	/// and the board drops in.
-	/// </summary>
-	static MatchController StartRound(params string[] keys)
-	{
-		MatchController match = Session.Screen<MatchController>();
-		List<ItemFrame> frames = new List<ItemFrame>();
-		foreach (string key in keys)
-		{
-			Item item = RarityDataManager.LookupItem(key);
-			item.rarity = RarityDataManager.GetRarityOfItem(item);
-			ItemFrame frame = NGUITools.AddChild(match.gameObject, Resources.Load<GameObject>("Prefabs/ItemFrame")).GetComponent<ItemFrame>();
-			frame.SetItem(item);
-			frames.Add(frame);
-		}
-		ScreenController.GetScreenController().GoToMatchGame(frames);
-		Host.Run(5f);
-		Assert.Equal(GameState.Playing, GamePlay.Instance.currentState);
-		return match;
-	}
-
 	static ItemFrame Frame(MatchController match, int index)
 	{
 		return match.itemLocations[index].GetComponentInChildren<ItemFrame>();
@@ -95,7 +73,7 @@ public class MatchTests
 	public void ASwipeThatLinesUpThreeRemovesThemAndFillsTheFrames()
 	{
 		Session.Play();
-		MatchController match = StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
+		MatchController match = Session.StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
 		MatchItemType type = Swipe(delegate(MatchItemType t) { return t <= MatchItemType.Winter; });
 		Host.Run(3f);
 		Assert.True(match.tilesRemoved >= 3);
@@ -113,7 +91,7 @@ public class MatchTests
 		Session.FinishTutorial();
 		Session.Collect(1, "AUTUMN_ACORN");
 		Session.Load();
-		MatchController match = StartRound("SPRING_SKIRT", "MONEY", "MYSTERY", "SUMMER_PAIL");
+		MatchController match = Session.StartRound("SPRING_SKIRT", "MONEY", "MYSTERY", "SUMMER_PAIL");
 		GamePlay.Instance.tileMatched(MatchItemType.Ocean, Vector3.zero, 9);
 		GamePlay.Instance.tileMatched(MatchItemType.Spring, Vector3.zero, 6);
 		Host.Run(85f);
@@ -142,7 +120,7 @@ public class MatchTests
 	public void RescuingAllFourEndsTheRoundWithTheAllFourBonus()
 	{
 		Session.Play();
-		MatchController match = StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
+		MatchController match = Session.StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
 		foreach (MatchItemType type in new MatchItemType[] { MatchItemType.Spring, MatchItemType.Summer, MatchItemType.Autumn, MatchItemType.Winter })
 		{
 			GamePlay.Instance.tileMatched(type, Vector3.zero, 6);
@@ -165,7 +143,7 @@ public class MatchTests
 		Session.Collect(1, "SPRING_SKIRT", "SPRING_BUNNY", "SUMMER_PAIL", "SUMMER_CRAB", "AUTUMN_ACORN", "AUTUMN_FOX", "WINTER_MITTEN", "WINTER_PENGUIN");
 		ValPlayerPrefs.SetInt("POWERUP_AVAILABLE_POPUP_SHOWN", 1);
 		Session.Load();
-		MatchController match = StartRound("OCEAN_SHELL", "JUNGLE_FROG", "HORSE_1", "DESERT_CACTUS");
+		MatchController match = Session.StartRound("OCEAN_SHELL", "JUNGLE_FROG", "HORSE_1", "DESERT_CACTUS");
 
 		Session.Tap("Match/PowerupPanel/BOMB");
 		Host.Run(3f);
@@ -210,7 +188,7 @@ public class MatchTests
 		ValPlayerPrefs.SetInt("POWERUP_AVAILABLE_POPUP_SHOWN", 1);
 		ValPlayerPrefs.SetInt("MatchGamePlayCount", 4);
 		Session.Load();
-		MatchController match = StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
+		MatchController match = Session.StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
 		GamePlay.Instance.tileMatched(MatchItemType.Spring, Vector3.zero, 6);
 		Host.Run(91f);
 		Assert.Equal(0f, Time.timeScale);
@@ -226,7 +204,7 @@ public class MatchTests
 	public void PauseAndInfoFreezeTheClockAndResumeUnfreezesIt()
 	{
 		Session.Play();
-		MatchController match = StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
+		MatchController match = Session.StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
 		Session.Tap("Match/PauseButton");
 		string elapsed = Stat(match, "match_elapsed");
 		Host.Run(2f);
@@ -249,7 +227,7 @@ public class MatchTests
 	public void ExitReturnsToTheMainMenu()
 	{
 		Session.Play();
-		StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
+		Session.StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
 		Session.Tap("Match/PauseButton");
 		Session.Tap("Match/PausePopup/ExitButton");
 		Host.Run(1f);
@@ -262,7 +240,7 @@ public class MatchTests
 	public void ARoundSavedInTheBackgroundResumesAfterARestart()
 	{
 		Session.Play();
-		StartRound("SUMMER_PAIL", "SPRING_BUNNY", "AUTUMN_ACORN", "WINTER_MITTEN");
+		Session.StartRound("SUMMER_PAIL", "SPRING_BUNNY", "AUTUMN_ACORN", "WINTER_MITTEN");
 		GamePlay.Instance.tileMatched(MatchItemType.Summer, Vector3.zero, 3);
 		Host.Run(5f);
 		string elapsed = Stat(Session.Screen<MatchController>(), "match_elapsed");

@@ -84,6 +84,32 @@ public static class Session
 		TutorialManager.SetFinishedTutorial();
 	}
 
+	/// <summary>
+	/// A round set up as the item park hands it on: a frame per item, then the start popup runs
+	/// and the board drops in.
+	/// </summary>
+	public static MatchController StartRound(params string[] keys)
+	{
+		MatchController match = Screen<MatchController>();
+		List<ItemFrame> frames = new List<ItemFrame>();
+		foreach (string key in keys)
+		{
+			Item item = RarityDataManager.LookupItem(key);
+			item.rarity = RarityDataManager.GetRarityOfItem(item);
+			ItemFrame frame = NGUITools.AddChild(match.gameObject, Resources.Load<GameObject>("Prefabs/ItemFrame")).GetComponent<ItemFrame>();
+			frame.SetItem(item);
+			frames.Add(frame);
+		}
+		ScreenController.GetScreenController().GoToMatchGame(frames);
+		if (match.powerupAvailablePopup.activeSelf)
+		{
+			Commands.Tap(match.powerupAvailablePopup.transform.Find("OkButton").gameObject);
+		}
+		Host.Run(5f);
+		Assert.Equal(GameState.Playing, GamePlay.Instance.currentState);
+		return match;
+	}
+
 	public static void Collect(int count, params string[] keys)
 	{
 		foreach (string key in keys)
