@@ -5,6 +5,19 @@ using Xunit;
 
 public class MatchTests
 {
+	/// <summary>
+	/// A player with eight items, so the powerup bar shows, who has played playCount rounds.
+	/// </summary>
+	static void PlayWithPowerups(int playCount)
+	{
+		Session.Start();
+		Session.FinishTutorial();
+		Session.Collect(1, "SPRING_SKIRT", "SPRING_BUNNY", "SUMMER_PAIL", "SUMMER_CRAB", "AUTUMN_ACORN", "AUTUMN_FOX", "WINTER_MITTEN", "WINTER_PENGUIN");
+		ValPlayerPrefs.SetInt("POWERUP_AVAILABLE_POPUP_SHOWN", 1);
+		ValPlayerPrefs.SetInt("MatchGamePlayCount", playCount);
+		Session.Load();
+	}
+
 	static ItemFrame Frame(MatchController match, int index)
 	{
 		return match.itemLocations[index].GetComponentInChildren<ItemFrame>();
@@ -138,11 +151,7 @@ public class MatchTests
 	[Fact]
 	public void EachPowerupSpendsOneAndDoesItsEffectAndWithNoneLeftTheStoreOpens()
 	{
-		Session.Start();
-		Session.FinishTutorial();
-		Session.Collect(1, "SPRING_SKIRT", "SPRING_BUNNY", "SUMMER_PAIL", "SUMMER_CRAB", "AUTUMN_ACORN", "AUTUMN_FOX", "WINTER_MITTEN", "WINTER_PENGUIN");
-		ValPlayerPrefs.SetInt("POWERUP_AVAILABLE_POPUP_SHOWN", 1);
-		Session.Load();
+		PlayWithPowerups(0);
 		MatchController match = Session.StartRound("OCEAN_SHELL", "JUNGLE_FROG", "HORSE_1", "DESERT_CACTUS");
 
 		Session.Tap("Match/PowerupPanel/BOMB");
@@ -182,12 +191,7 @@ public class MatchTests
 	[Fact]
 	public void OneToThreeItemsRescuedOfferMoreTime()
 	{
-		Session.Start();
-		Session.FinishTutorial();
-		Session.Collect(1, "SPRING_SKIRT", "SPRING_BUNNY", "SUMMER_PAIL", "SUMMER_CRAB", "AUTUMN_ACORN", "AUTUMN_FOX", "WINTER_MITTEN", "WINTER_PENGUIN");
-		ValPlayerPrefs.SetInt("POWERUP_AVAILABLE_POPUP_SHOWN", 1);
-		ValPlayerPrefs.SetInt("MatchGamePlayCount", 4);
-		Session.Load();
+		PlayWithPowerups(4);
 		MatchController match = Session.StartRound("SPRING_SKIRT", "SUMMER_PAIL", "AUTUMN_ACORN", "WINTER_MITTEN");
 		GamePlay.Instance.tileMatched(MatchItemType.Spring, Vector3.zero, 6);
 		Host.Run(91f);

@@ -386,19 +386,9 @@ public class UIDragScrollView : MonoBehaviour
 
 public class UIEventListener : MonoBehaviour
 {
-	public delegate void VoidDelegate(GameObject go);
 	public delegate void BoolDelegate(GameObject go, bool state);
 
-	public VoidDelegate onClick;
 	public BoolDelegate onPress;
-
-	void OnClick()
-	{
-		if (onClick != null)
-		{
-			onClick(gameObject);
-		}
-	}
 
 	void OnPress(bool isPressed)
 	{

@@ -20,7 +20,8 @@ public class tk2dBaseSprite : MonoBehaviour
 	string spriteName = string.Empty;
 	[SerializeField]
 	tk2dSpriteCollectionData collection;
-	public Vector2 spriteSize = new Vector2(100, 100);
+	// The blank sprite's size.
+	const float SpriteSize = 100f;
 
 	public Color color
 	{
@@ -52,7 +53,7 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	public virtual Bounds GetBounds()
 	{
-		return new Bounds(Vector3.zero, new Vector3(Mathf.Abs(spriteSize.x * scaleValue.x), Mathf.Abs(spriteSize.y * scaleValue.y), 0));
+		return new Bounds(Vector3.zero, new Vector3(Mathf.Abs(SpriteSize * scaleValue.x), Mathf.Abs(SpriteSize * scaleValue.y), 0));
 	}
 
 	public BoxCollider CreateSimpleBoxCollider()
@@ -97,7 +98,8 @@ public class tk2dTextMesh : MonoBehaviour
 	string textValue = string.Empty;
 	public Color color = Color.white;
 	public Vector3 scale = Vector3.one;
-	public float characterWidth = 20f;
+	// The width of a character of the blank font.
+	const float CharacterWidth = 20f;
 
 	public string text
 	{
@@ -111,14 +113,12 @@ public class tk2dTextMesh : MonoBehaviour
 
 	public Bounds GetEstimatedMeshBoundsForString(string str)
 	{
-		return new Bounds(Vector3.zero, new Vector3(str.Length * characterWidth * scale.x, characterWidth * scale.y, 0));
+		return new Bounds(Vector3.zero, new Vector3(str.Length * CharacterWidth * scale.x, CharacterWidth * scale.y, 0));
 	}
 }
 
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	public bool Playing { get; private set; }
-
 	public tk2dBaseSprite Sprite
 	{
 		get { return GetComponent<tk2dBaseSprite>(); }
@@ -126,7 +126,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public void Play()
 	{
-		Playing = true;
 	}
 }
 
@@ -160,11 +159,8 @@ namespace SmoothMoves
 {
 	public class BoneAnimation : MonoBehaviour
 	{
-		public string playing = string.Empty;
-
 		public void CrossFade(string animationName)
 		{
-			playing = animationName;
 		}
 	}
 }

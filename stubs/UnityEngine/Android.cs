@@ -6,11 +6,8 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		public string className;
-
 		public AndroidJavaObject(string className, params object[] args)
 		{
-			this.className = className;
 		}
 
 		public void Call(string methodName, params object[] args)
@@ -50,11 +47,8 @@ namespace UnityEngine
 
 	public class AndroidJavaProxy
 	{
-		public string javaInterface;
-
 		public AndroidJavaProxy(string javaInterface)
 		{
-			this.javaInterface = javaInterface;
 		}
 	}
 }

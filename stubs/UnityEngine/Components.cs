@@ -337,26 +337,11 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPlaying
-		{
-			get { return playing != null; }
-		}
-
-		public bool Play()
-		{
-			return !ReferenceEquals(defaultClip, null) && Play(defaultClip.name);
-		}
-
 		public bool Play(string name)
 		{
 			playing = this[name];
 			playing.normalizedTime = 0;
 			return true;
-		}
-
-		public void Stop()
-		{
-			playing = null;
 		}
 
 		public void Sample()
@@ -383,21 +368,9 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public float emissionRate = 10f;
 		public bool enableEmission = true;
-		bool playing;
-
-		public bool isPlaying
-		{
-			get { return playing; }
-		}
 
 		public void Play()
 		{
-			playing = true;
-		}
-
-		public void Stop()
-		{
-			playing = false;
 		}
 
 		public void Clear()

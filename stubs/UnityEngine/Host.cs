@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		public static Action<string> log = Console.WriteLine;
 		public static List<string> errors = new List<string>();
-		public static int frame;
+		internal static int frame;
 
 		internal static List<GameObject> roots = new List<GameObject>();
 		internal static int building;
@@ -199,14 +199,6 @@ namespace UnityEngine
 				}
 			}
 			PlayerPrefs.Save();
-		}
-
-		public static void SetScreen(int width, int height)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			deviceLandscape = width > height;
-			Screen.orientation = deviceLandscape ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
 		}
 
 		public static void Rotate(bool landscape)

@@ -247,11 +247,6 @@ namespace UnityEngine
 			get { return new Color(1, 1, 1, 1); }
 		}
 
-		public static Color black
-		{
-			get { return new Color(0, 0, 0, 1); }
-		}
-
 		public static Color red
 		{
 			get { return new Color(1, 0, 0, 1); }
@@ -316,21 +311,6 @@ namespace UnityEngine
 		{
 			this.center = center;
 			this.size = size;
-		}
-
-		public Vector3 extents
-		{
-			get { return size * 0.5f; }
-		}
-
-		public Vector3 min
-		{
-			get { return center - extents; }
-		}
-
-		public Vector3 max
-		{
-			get { return center + extents; }
 		}
 	}
 

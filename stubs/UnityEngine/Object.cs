@@ -437,11 +437,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return enabledValue && owner.activeInHierarchy; }
-		}
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -468,11 +463,6 @@ namespace UnityEngine
 			Host.StopCoroutines(this, methodName);
 		}
 
-		public void StopAllCoroutines()
-		{
-			Host.StopCoroutines(this, null);
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			Host.invokes.Add(new Host.Pending(this, methodName, Time.time + time));
@@ -486,11 +476,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Host.invokes.RemoveAll(delegate(Host.Pending p) { return p.target == this && p.method == methodName; });
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Host.invokes.Exists(delegate(Host.Pending p) { return p.target == this && p.method == methodName; });
 		}
 	}
 
@@ -564,15 +549,13 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentTransform; }
-			set { SetParent(value, true); }
+			set { SetParent(value); }
 		}
 
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
-
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		/// <summary>
+		/// The object keeps its world position and scale, as Unity's parent setter does.
+		/// </summary>
+		void SetParent(Transform newParent)
 		{
 			Vector3 world = position;
 			Vector3 scale = lossyScale;
@@ -597,12 +580,9 @@ namespace UnityEngine
 			{
 				Host.roots.Add(gameObject);
 			}
-			if (worldPositionStays)
-			{
-				position = world;
-				Vector3 ps = newParent == null ? Vector3.one : newParent.lossyScale;
-				localScaleValue = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
-			}
+			position = world;
+			Vector3 ps = newParent == null ? Vector3.one : newParent.lossyScale;
+			localScaleValue = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
 			Host.Sync(gameObject);
 		}
 

@@ -84,7 +84,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
 
 		public static float timeScale
 		{
@@ -94,7 +93,6 @@ namespace UnityEngine
 
 		internal static void Advance()
 		{
-			frameCount++;
 			unscaledDeltaTime = Host.FrameStep;
 			deltaTime = Host.FrameStep * scale;
 			time += deltaTime;
@@ -432,20 +430,16 @@ namespace UnityEngine
 
 	public static class Handheld
 	{
-		public static bool activityIndicator { get; private set; }
-
 		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style)
 		{
 		}
 
 		public static void StartActivityIndicator()
 		{
-			activityIndicator = true;
 		}
 
 		public static void StopActivityIndicator()
 		{
-			activityIndicator = false;
 		}
 	}
 
