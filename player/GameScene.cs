@@ -108,7 +108,7 @@ public static class GameScene
 		finder.goldenBushAvailablePopup = Popup("GoldenBushAvailablePopup", park, finder, "HideGoldenBushAvailablePopup");
 		finder.rerollAvailablePopup = Popup("RerollAvailablePopup", park, finder, "HideRerollAvailablePopup");
 		finder.noVideoAvailablePopup = Popup("NoVideoAvailablePopup", park, finder, "HideNoVideoAvailablePopup");
-		finder.loadingVideoOverlay = Popup("LoadingVideoOverlay", park, null, null);
+		finder.loadingVideoOverlay = Loading("LoadingVideoOverlay", park);
 		finder.coinsEarnedFromVideoPopup = Build.Add<CoinsEarnedFromVideoPopup>(Popup("CoinsEarnedFromVideoPopup", park, finder, "HideCoinsEarnedFromVideoPopup"), delegate(CoinsEarnedFromVideoPopup popup)
 		{
 			popup.coinCountUp = CountUp(popup.gameObject);
@@ -139,13 +139,16 @@ public static class GameScene
 	{
 		GameObject go = Obj(name, park, x, -150);
 		go.AddComponent<BoxCollider>();
-		return Build.Add<Bush>(go, delegate(Bush bush)
+		Bush made = Build.Add<Bush>(go, delegate(Bush bush)
 		{
 			bush.bushType = type;
 			bush.animationName = "Rustle";
 			bush.goldAnimationName = "GoldRustle";
 			bush.freeAnimationName = "FreeRustle";
 		});
+		made.sign.AddComponent<BoxCollider>();
+		made.sign.AddComponent<ButtonProxy>().target = go;
+		return made;
 	}
 
 	static MatchController Match()
@@ -172,7 +175,15 @@ public static class GameScene
 		Button("StoreButton", pause, controller, "PowerupStoreClicked");
 		controller.pausePopup = pause;
 		controller.infoPopup = Popup("InfoPopup", match, controller, "InfoDismissClicked");
+		Build.Add<PowerupInfoController>(Obj("PowerupInfo", controller.infoPopup, 0, 0), delegate(PowerupInfoController info)
+		{
+			info.bombAnimation = Animated("BombInfo", info.gameObject);
+			info.shuffleAnimation = Animated("ShuffleInfo", info.gameObject);
+			info.timeAnimation = Animated("TimeInfo", info.gameObject);
+		});
 		controller.powerupAvailablePopup = Popup("PowerupAvailablePopup", match, controller, "HidePowerupAvailablePopup");
+		EnableAnimation appear = controller.powerupAvailablePopup.AddComponent<EnableAnimation>();
+		Set(appear, "AnimationsToEnable", new System.Collections.Generic.List<Animation> { Animated("Appear", controller.powerupAvailablePopup) });
 		controller.powerupTutorialTimerText = Text("TimerText", controller.powerupAvailablePopup, string.Empty);
 		controller.startPopup = Build.Add<StartPopup>(Popup("StartPopup", match, null, null), delegate(StartPopup popup)
 		{
@@ -216,6 +227,7 @@ public static class GameScene
 			}
 		});
 		Build.Fill(controller);
+		controller.timerProgressBar.clippedSpriteBar.gameObject.AddComponent<ForceColorUpdate>();
 		controller.matchMoveTileTutorialHand.SetActive(false);
 		controller.matchMoveTileAnywhereTutorialHand.SetActive(false);
 		return controller;
@@ -234,7 +246,7 @@ public static class GameScene
 			overlay.videoBonusButtonSprite = ImageButton("VideoBonusButton", go, overlay, "PlayBonusRewardedVideo", 0);
 			overlay.videoBonusButton = overlay.videoBonusButtonSprite.gameObject;
 			overlay.noVideoAvailablePopup = Popup("NoVideoAvailablePopup", go, overlay, "HideNoVideoAvailablePopup");
-			overlay.loadingVideoOverlay = Popup("LoadingVideoOverlay", go, null, null);
+			overlay.loadingVideoOverlay = Loading("LoadingVideoOverlay", go);
 			overlay.elationText = new GameObject[] { Text("Amazing", go, "Amazing!").gameObject, Text("Wonderful", go, "Wonderful!").gameObject, Text("Hooray", go, "Hooray!").gameObject };
 			overlay.youRescuedText = Text("YouRescued", go, "You rescued").gameObject;
 			overlay.fireworksParent = Obj("Fireworks", go, 0, 0).transform;
@@ -349,6 +361,31 @@ public static class GameScene
 		panel.tutorialId = tutorialId;
 		go.SetActive(false);
 		return panel;
+	}
+
+	/// <summary>
+	/// An object whose Animation holds one clip of the object's name.
+	/// </summary>
+	static Animation Animated(string name, GameObject parent)
+	{
+		Animation animation = Build.Object(name, parent).AddComponent<Animation>();
+		animation.clip = Prefabs.Clip(name, 1f, WrapMode.Once);
+		return animation;
+	}
+
+	/// <summary>
+	/// An overlay, hidden at first, that pulses its dots while something loads.
+	/// </summary>
+	public static GameObject Loading(string name, GameObject parent)
+	{
+		GameObject overlay = Popup(name, parent, null, null);
+		AnimatedDots dots = overlay.AddComponent<AnimatedDots>();
+		dots.dots = new tk2dSprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			dots.dots[i] = Obj("Dot" + i, overlay, -40 + 40 * i, 0).AddComponent<tk2dSprite>();
+		}
+		return overlay;
 	}
 
 	public static CoinCountUp CountUp(GameObject parent)

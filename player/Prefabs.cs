@@ -125,6 +125,7 @@ public static class Prefabs
 				f.saveButton = GameScene.Button("SaveButton", f.gameObject, f, "SaveToCameraRoll").gameObject;
 				f.unableToSavePopup = GameScene.Popup("UnableToSavePopup", f.gameObject, f, "HideUnableToSavePopup");
 				f.savingOverlay = GameScene.Popup("SavingOverlay", f.gameObject, null, null);
+				GameScene.Text("Saving", f.savingOverlay, "Saving").gameObject.AddComponent<AnimatedDots2>().text = f.savingOverlay.GetComponentInChildren<tk2dTextMesh>(true);
 				f.completedSetRewardMessage = GameScene.Obj("CompletedSetRewardMessage", f.gameObject, 0, 0);
 				GameScene.Button("CollectButton", f.completedSetRewardMessage, f, "Close");
 			});

@@ -100,13 +100,11 @@ public class StateTests
 	public void ASavedRoundReadsBackAndADeletedOneReadsNothing()
 	{
 		Session.Start();
-		GameObject controllerObject = new GameObject("Match");
-		controllerObject.SetActive(false);
-		MatchController controller = controllerObject.AddComponent<MatchController>();
+		MatchController controller = Session.Screen<MatchController>();
 		List<ItemFrame> frames = new List<ItemFrame>();
 		foreach (string key in new string[] { "SPRING_SKIRT", "HORSE_3" })
 		{
-			ItemFrame frame = NGUITools.AddChild(controllerObject, Resources.Load<GameObject>("Prefabs/ItemFrame")).GetComponent<ItemFrame>();
+			ItemFrame frame = NGUITools.AddChild(controller.gameObject, Resources.Load<GameObject>("Prefabs/ItemFrame")).GetComponent<ItemFrame>();
 			frame.SetItem(RarityDataManager.LookupItem(key));
 			frames.Add(frame);
 		}
@@ -122,7 +120,6 @@ public class StateTests
 		GameBoardManager.DeleteSavedGameBoard();
 		Assert.Null(GameBoardManager.GetGameBoard());
 		Assert.Null(GameBoardManager.ItemFramesFromSavedGame(controller));
-		Object.Destroy(controllerObject);
 	}
 
 	[Fact]
@@ -139,8 +136,11 @@ public class StateTests
 	public void SaleHidersHideTheSaleDisplayUntilTheLastLeaves()
 	{
 		Session.Start();
-		SaleTimerDisplay sale = new GameObject("Sale").AddComponent<SaleTimerDisplay>();
+		GameObject go = new GameObject("Sale");
+		go.SetActive(false);
+		SaleTimerDisplay sale = go.AddComponent<SaleTimerDisplay>();
 		sale.display = new GameObject("Timer");
+		go.SetActive(true);
 		object popup = new object(), overlay = new object();
 		try
 		{
