@@ -9,7 +9,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		int seed = 0;
+		int seed = Environment.TickCount;
 		string data = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
