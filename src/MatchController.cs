@@ -293,6 +293,7 @@ public class MatchController : MonoBehaviour
 				
 				if(itemFrames[j].GetValue() >= 1){
 					itemFrames[j].ShowRescueIndicator();
+					itemsWon.Add(j);
 				}else{
 					itemFrames[j].HideRescueIndicator();
 				}
@@ -486,7 +487,7 @@ public class MatchController : MonoBehaviour
 		TutorialManager.SetCurrentTutorial("Item_Rescued", true);
 
 		// Sort Items, show money bag first
-		for (int i = 0; i < itemsWon.Count - 1; ++i)
+		for (int i = 0; i < itemsWon.Count; ++i)
 		{
 			int index = itemsWon[i];
 			Item item = itemFrames[index].item;
@@ -741,8 +742,8 @@ public class MatchController : MonoBehaviour
 		if (playing && !isTutorialGame && !IsGameFrozen())
 		{
 			FreezeGame();
-			ShowPausePopup();
 			HideInfoPopup();
+			ShowPausePopup();
 		}
 	}
 	
@@ -751,8 +752,8 @@ public class MatchController : MonoBehaviour
 		if (playing && !isTutorialGame && !IsGameFrozen())
 		{
 			FreezeGame();
-			ShowPausePopup();
 			HideInfoPopup();
+			ShowPausePopup();
 
 			// This inner check always passes, because the outer condition already excludes
 			// tutorial rounds.
@@ -1129,8 +1130,8 @@ public class MatchController : MonoBehaviour
 		if (playing && !isTutorialGame)
 		{
 			FreezeGame();
-			ShowPausePopup();
 			HideInfoPopup();
+			ShowPausePopup();
 		}
 	}
 	
@@ -1322,6 +1323,19 @@ public class MatchController : MonoBehaviour
 
 	public void RescueRandomItem ()
 	{
+		if (PowerupManager.Get(PowerupType.RESCUE) <= 0)
+		{
+			if (playing)
+			{
+				FreezeGame();
+				ShowPausePopup();
+				HideInfoPopup();
+			}
+
+			StoreManager.ShowMerchandising("Store");
+			return;
+		}
+
 		// find list of non-rescued items
 		List<int> unrescuedIndices = new List<int>();
 		for( int i = 0; i < itemFrames.Count; ++i )

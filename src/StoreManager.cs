@@ -89,10 +89,15 @@ public class StoreManager
 		if (iapName == "NO_ADS")
 		{
 			IAPManager.UnlockIAP(iapName);
+			if (TTCommon.Instance != null)
+			{
+				TTCommon.Instance.HideBannerAds();
+			}
 		}
 		else if (iapName == "GOLDEN_BUSH")
 		{
 			ValPlayerPrefs.SetInt("GoldBushPurchased", 1);
+			IAPManager.UnlockIAP(iapName);
 		}
 		else if (iapName.StartsWith("COINS_"))
 		{

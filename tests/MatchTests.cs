@@ -104,9 +104,9 @@ public class MatchTests
 		Session.FinishTutorial();
 		Session.Collect(1, "AUTUMN_ACORN");
 		Session.Load();
-		MatchController match = Session.StartRound("SPRING_SKIRT", "MONEY", "MYSTERY", "SUMMER_PAIL");
-		GamePlay.Instance.tileMatched(MatchItemType.Ocean, Vector3.zero, 9);
+		MatchController match = Session.StartRound("SPRING_SKIRT", "MYSTERY", "MONEY", "SUMMER_PAIL");
 		GamePlay.Instance.tileMatched(MatchItemType.Spring, Vector3.zero, 6);
+		GamePlay.Instance.tileMatched(MatchItemType.Ocean, Vector3.zero, 9);
 		Host.Run(85f);
 		Assert.Equal(GameState.Playing, GamePlay.Instance.currentState);
 		Host.Run(10f);
@@ -181,8 +181,14 @@ public class MatchTests
 		Assert.Single(Array.FindAll(new int[] { 0, 1, 2, 3 }, delegate(int i) { return Math.Abs(Frame(match, i).GetValue() - before[i] - 5f / 6f) < 0.001f; }));
 		Assert.Equal(4, PowerupManager.Get(PowerupType.RESCUE));
 
-		PowerupManager.Set(PowerupType.BOMB, 0);
-		Session.Tap("Match/PowerupPanel/BOMB");
+		PowerupManager.Set(PowerupType.RESCUE, 0);
+		for (int i = 0; i < 4; i++)
+		{
+			before[i] = Frame(match, i).GetValue();
+		}
+		Session.Tap("Match/PowerupPanel/RESCUE");
+		Host.Run(1f);
+		Assert.All(new int[] { 0, 1, 2, 3 }, delegate(int i) { Assert.Equal(before[i], Frame(match, i).GetValue()); });
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<MerchandisingController>());
 		Assert.True(match.pausePopup.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
@@ -213,6 +219,7 @@ public class MatchTests
 		string elapsed = Stat(match, "match_elapsed");
 		Host.Run(2f);
 		Assert.True(match.pausePopup.activeSelf);
+		Assert.Equal(0.8f, (float)typeof(MusicManager).GetField("duck", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
 		Assert.Equal(elapsed, Stat(match, "match_elapsed"));
 		Session.Tap("Match/PausePopup/OkButton");
 		Host.Run(1f);
@@ -246,6 +253,7 @@ public class MatchTests
 		Session.Play();
 		Session.StartRound("SUMMER_PAIL", "SPRING_BUNNY", "AUTUMN_ACORN", "WINTER_MITTEN");
 		GamePlay.Instance.tileMatched(MatchItemType.Summer, Vector3.zero, 3);
+		GamePlay.Instance.tileMatched(MatchItemType.Spring, Vector3.zero, 9);
 		Host.Run(5f);
 		string elapsed = Stat(Session.Screen<MatchController>(), "match_elapsed");
 		Session.Load();
@@ -256,6 +264,10 @@ public class MatchTests
 		Assert.Equal("WINTER_MITTEN", Frame(match, 3).item.key);
 		Assert.Equal(0.5f, Frame(match, 0).GetValue());
 		Assert.Equal(elapsed, Stat(match, "match_elapsed"));
+
+		Host.Run(100f);
+		Assert.True(match.itemRescuedOverlay.gameObject.activeSelf);
+		Assert.Equal("Bunny", match.itemRescuedOverlay.itemName.text);
 	}
 
 	[Fact]

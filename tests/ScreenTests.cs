@@ -198,6 +198,9 @@ public class ScreenTests
 		Assert.True(TTCommon.Instance.IsBannerShown);
 		Assert.Equal(-420f + 100f, Session.Find("MainMenu/BottomBar").transform.localPosition.y, 3);
 		Assert.Equal(-420f + 100f, Session.Find("ItemFinder/BottomBar").transform.localPosition.y, 3);
+
+		Unibiller.CompletePurchase(StoreManager.GetID("NO_ADS"));
+		Assert.False(TTCommon.Instance.IsBannerShown);
 	}
 
 	[Fact]

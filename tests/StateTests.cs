@@ -94,6 +94,12 @@ public class StateTests
 		Assert.Equal(1, ValPlayerPrefs.GetInt("GoldBushPurchased"));
 		Assert.True(Game.AreAdsDisabled());
 		Assert.Equal("com.selterex.petpark.powerup3", StoreManager.GetID("POWERUP_TIME"));
+
+		StoreManager.ShowMerchandising("Store");
+		Host.Run(0.2f);
+		MerchandisingCell[] cells = Object.FindObjectOfType<MerchandisingController>().GetComponentsInChildren<MerchandisingCell>();
+		Assert.Equal("Unlocked", cells[0].priceLabel.text);
+		Assert.Equal("Unlocked", cells[1].priceLabel.text);
 	}
 
 	[Fact]
