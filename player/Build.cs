@@ -19,6 +19,8 @@ public static class Build
 		if (parent != null)
 		{
 			go.transform.parent = parent.transform;
+			go.transform.localPosition = Vector3.zero;
+			go.transform.localScale = Vector3.one;
 		}
 		return go;
 	}

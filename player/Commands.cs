@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -69,6 +70,10 @@ public static class Commands
 			case "online":
 				Host.SetReachability(words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
 				break;
+			case "permission":
+				AndroidPermissionsWrapper.userGrants = words[1] == "grant";
+				AndroidPermissionsWrapper.Instance.Forget();
+				break;
 			default:
 				throw new ArgumentException("unknown command");
 		}
@@ -81,6 +86,7 @@ public static class Commands
 
 	public static void Tap(GameObject target)
 	{
+		InView(target);
 		UICamera.Press(target);
 		Host.Step();
 		UICamera.Release(target);
@@ -92,6 +98,7 @@ public static class Commands
 	/// </summary>
 	public static void Drag(GameObject target, Vector2 delta)
 	{
+		InView(target);
 		UICamera.Press(target);
 		Host.Step();
 		for (int i = 0; i < 10; i++)
@@ -101,6 +108,19 @@ public static class Commands
 		}
 		UICamera.Release(target);
 		Host.Step();
+	}
+
+	/// <summary>
+	/// A finger reaches only what the camera shows.
+	/// </summary>
+	static void InView(GameObject target)
+	{
+		Camera camera = Camera.main;
+		Vector3 offset = target.transform.position - camera.transform.position;
+		if (Mathf.Abs(offset.x) > camera.orthographicSize * camera.aspect || Mathf.Abs(offset.y) > camera.orthographicSize)
+		{
+			throw new ArgumentException(target.name + " is not in the camera's view");
+		}
 	}
 
 	/// <summary>
@@ -159,23 +179,70 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// A root object's name, then child names, joined by '/'.
+	/// A root object's name, then child names, joined by '/'; NAME#N is the N-th of the siblings
+	/// named NAME.
 	/// </summary>
 	public static GameObject Find(string path)
 	{
-		string[] parts = path.Split(new char[] { '/' }, 2);
-		foreach (GameObject root in Host.Roots())
+		Transform found = null;
+		foreach (string part in path.Split('/'))
 		{
-			if (root.name == parts[0] && root.activeInHierarchy)
+			int hash = part.LastIndexOf('#');
+			string name = hash > 0 ? part.Substring(0, hash) : part;
+			int n = hash > 0 ? int.Parse(part.Substring(hash + 1)) : 1;
+			found = Children(found).Find(delegate(Transform t) { return t.name == name && --n == 0; });
+			if (found == null)
 			{
-				Transform found = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
-				if (found != null)
+				throw new ArgumentException("no object at " + path);
+			}
+		}
+		return found.gameObject;
+	}
+
+	/// <summary>
+	/// A parent's children, or without one the active root objects.
+	/// </summary>
+	static List<Transform> Children(Transform parent)
+	{
+		List<Transform> children = new List<Transform>();
+		if (parent != null)
+		{
+			foreach (Transform child in parent)
+			{
+				children.Add(child);
+			}
+		}
+		else
+		{
+			foreach (GameObject root in Host.Roots())
+			{
+				if (root.activeInHierarchy)
 				{
-					return found.gameObject;
+					children.Add(root.transform);
 				}
 			}
 		}
-		throw new ArgumentException("no object at " + path);
+		return children;
+	}
+
+	/// <summary>
+	/// "#N" after the second and later of same-named siblings, as Find takes it.
+	/// </summary>
+	static string Index(Transform t)
+	{
+		int n = 0;
+		foreach (Transform sibling in Children(t.parent))
+		{
+			if (sibling.name == t.name)
+			{
+				n++;
+			}
+			if (sibling == t)
+			{
+				break;
+			}
+		}
+		return n > 1 ? "#" + n : string.Empty;
 	}
 
 	public static string Show(GameObject root)
@@ -201,7 +268,7 @@ public static class Commands
 		{
 			return;
 		}
-		text.Append(new string(' ', depth * 2)).Append(t.name);
+		text.Append(new string(' ', depth * 2)).Append(t.name).Append(Index(t));
 		foreach (Component c in t.GetComponents<Component>())
 		{
 			text.Append(Describe(c));
@@ -218,6 +285,15 @@ public static class Commands
 		tk2dTextMesh label = c as tk2dTextMesh;
 		tk2dUIProgressBar bar = c as tk2dUIProgressBar;
 		tk2dBaseSprite sprite = c as tk2dBaseSprite;
+		AudioSource audio = c as AudioSource;
+		if (audio != null && audio.isPlaying)
+		{
+			return " [audio " + audio.clip.name + " " + audio.volume.ToString("0.00", CultureInfo.InvariantCulture) + "]";
+		}
+		if (sprite != null && sprite.color.a < 1f)
+		{
+			return " <" + sprite.CurrentSpriteName + " alpha " + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) + ">";
+		}
 		if (label != null && label.text.Length > 0)
 		{
 			return " \"" + label.text.Replace("\n", "\\n") + "\"";

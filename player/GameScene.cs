@@ -88,7 +88,15 @@ public static class GameScene
 		{
 			GameObject location = Obj("ItemLocation" + i, park, -300 + 200 * i, 250);
 			finder.itemLocations[i] = location.transform;
-			finder.itemMarkers[i] = Build.Add<ItemMarker>(location);
+			finder.itemMarkers[i] = Build.Add<ItemMarker>(location, delegate(ItemMarker marker)
+			{
+				marker.nameTag = Build.Object("nameTag", location);
+				marker.nameTagCommon = Build.Object("nameTagCommon", marker.nameTag).AddComponent<tk2dSlicedSprite>();
+				marker.nameTagUncommon = Build.Object("nameTagUncommon", marker.nameTag).AddComponent<tk2dSlicedSprite>();
+				marker.nameTagRare = Build.Object("nameTagRare", marker.nameTag).AddComponent<tk2dSlicedSprite>();
+				marker.nameTagUltraRare = Build.Object("nameTagUltraRare", marker.nameTag).AddComponent<tk2dSlicedSprite>();
+				marker.nameText = Text("nameText", marker.nameTag, string.Empty);
+			});
 		}
 		finder.rerollButton = ImageButton("RerollButton", bar, finder, "RerollClicked", -250);
 		finder.rerollCostText = Text("RerollCost", finder.rerollButton.gameObject, string.Empty);
@@ -116,7 +124,7 @@ public static class GameScene
 		});
 		finder.itemParkTutorial = Panel("ItemParkTutorial", park, "Item_Park");
 		finder.itemParkItemsChosenTutorial = Panel("ItemParkItemsChosenTutorial", park, "Item_Park_Items_Chosen");
-		finder.coinCountUp = CountUp(park);
+		finder.coinCountUp = CountUp(finder.itemParkTutorial.gameObject);
 		finder.itemParkTutorialPortraitCurve = Build.Add<BezierCurve>(Obj("ItemParkTutorialPortraitCurve", park, 0, 0), delegate(BezierCurve curve)
 		{
 			curve.point3 = coins.coinLocation;
@@ -128,7 +136,7 @@ public static class GameScene
 		BushDiscountText discount = Obj("BushDiscountText", finder.bushes[2].gameObject, 0, 120).AddComponent<BushDiscountText>();
 		Set(discount, "labels", new System.Collections.Generic.List<tk2dTextMesh> { discount.gameObject.AddComponent<tk2dTextMesh>() });
 		Build.Fill(finder);
-		foreach (GameObject hidden in new GameObject[] { hand, finder.itemParkTutorialHand, finder.itemParkItemsChosenTutorialHand })
+		foreach (GameObject hidden in new GameObject[] { hand, finder.itemParkTutorialHand, finder.itemParkItemsChosenTutorialHand, finder.itemParkTutorialCoinPortrait })
 		{
 			hidden.SetActive(false);
 		}
@@ -238,6 +246,8 @@ public static class GameScene
 		return Build.Add<ItemRescuedOverlay>(Popup("ItemRescuedOverlay", match, null, null), delegate(ItemRescuedOverlay overlay)
 		{
 			GameObject go = overlay.gameObject;
+			overlay.banner = Build.Object("banner", go);
+			overlay.itemName = Text("itemName", overlay.banner, string.Empty);
 			overlay.coinCountUp = CountUp(go);
 			overlay.coinReward = overlay.coinCountUp.GetComponent<tk2dTextMesh>();
 			overlay.spinningCoin = SpinningCoin(go);

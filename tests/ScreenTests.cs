@@ -194,6 +194,7 @@ public class ScreenTests
 		Assert.Equal(-420f, Session.Find("MainMenu/BottomBar").transform.localPosition.y);
 
 		Session.FinishTutorial();
+		Host.Run(1f);
 		Session.Tap("Stickerbook/BottomBar/BackButton");
 		Assert.True(TTCommon.Instance.IsBannerShown);
 		Assert.Equal(-420f + 100f, Session.Find("MainMenu/BottomBar").transform.localPosition.y, 3);

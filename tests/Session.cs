@@ -101,6 +101,7 @@ public static class Session
 			frames.Add(frame);
 		}
 		ScreenController.GetScreenController().GoToMatchGame(frames);
+		Host.Run(1f);
 		if (match.powerupAvailablePopup.activeSelf)
 		{
 			Commands.Tap(match.powerupAvailablePopup.transform.Find("OkButton").gameObject);

@@ -1,6 +1,6 @@
 // Stand-ins for the device's services: Android permissions (the user's answer is set by the
 // host), display metrics, the store's rating prompt, ParticleScaler's fields, and local
-// notifications, which are kept and never shown.
+// notifications, each scheduled one and each cancelling printed as one line.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,6 +24,14 @@ public class AndroidPermissionsWrapper
 			}
 			return instance;
 		}
+	}
+
+	/// <summary>
+	/// The user takes back every grant given before.
+	/// </summary>
+	public void Forget()
+	{
+		granted.Clear();
 	}
 
 	public bool CheckSelfPermission(string permission)
@@ -85,7 +93,8 @@ namespace Raldebex.Common.Utility
 }
 
 /// <summary>
-/// The device's local notifications: what is scheduled stays in Pending until cancelled.
+/// The device's local notifications: what is scheduled stays in Pending until cancelled, and is
+/// printed.
 /// </summary>
 public static class LocalNotifications
 {
@@ -94,10 +103,12 @@ public static class LocalNotifications
 	public static void Schedule(int id, string title, string message, int delaySeconds)
 	{
 		Pending.Add(id + ": " + title + ": " + message + " (in " + delaySeconds + " s)");
+		Host.log("notification: " + title + ": " + message + " (in " + delaySeconds + " s)");
 	}
 
 	public static void CancelAll()
 	{
 		Pending.Clear();
+		Host.log("notification: all cancelled");
 	}
 }

@@ -39,9 +39,25 @@ public static class NGUITools
 		return PlaySound(clip, 1f);
 	}
 
+	/// <summary>
+	/// Plays the clip through an AudioSource on the main camera, where the listener is.
+	/// </summary>
 	public static AudioSource PlaySound(AudioClip clip, float volume)
 	{
-		return null;
+		Camera camera = Camera.main;
+		if (clip == null || camera == null)
+		{
+			return null;
+		}
+		AudioSource source = camera.GetComponent<AudioSource>();
+		if (source == null)
+		{
+			source = camera.gameObject.AddComponent<AudioSource>();
+		}
+		source.clip = clip;
+		source.volume = volume * soundVolume;
+		source.Play();
+		return source;
 	}
 
 	public static void SetLayer(GameObject go, int layer)

@@ -1,7 +1,8 @@
 // Stand-in for the TabTale PSDK (ad and analytics services): setup succeeds and the PSDK becomes
 // ready; each analytics event prints one line; a rewarded ad is ready and, shown, closes rewarded a
 // moment later; interstitial locations are ready, shown, then closed; the banner shows and hides
-// with a fixed height. No ad is fetched or shown.
+// with a fixed height. No ad is fetched or shown: each banner show and hide and each interstitial
+// shown prints one line.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -176,12 +177,14 @@ namespace TabTale.Plugins.PSDK
 		public bool Show()
 		{
 			bannerActive = true;
+			Host.log("ads: banner shown");
 			return true;
 		}
 
 		public void Hide()
 		{
 			bannerActive = false;
+			Host.log("ads: banner hidden");
 		}
 
 		public bool IsActive()
@@ -222,6 +225,7 @@ namespace TabTale.Plugins.PSDK
 
 		public long Show(string location)
 		{
+			Host.log("ads: interstitial " + location + " shown");
 			PsdkEventSystem events = PsdkEventSystem.Instance;
 			if (events.onShownEvent != null)
 			{

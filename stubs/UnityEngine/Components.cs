@@ -194,9 +194,10 @@ namespace UnityEngine
 
 	public sealed class AudioClip : Object
 	{
+		// A placeholder clip: one second of silence.
 		public float length
 		{
-			get { return 0f; }
+			get { return 1f; }
 		}
 	}
 

@@ -71,6 +71,7 @@ namespace UnityEngine
 
 		public static void SetDataPath(string path)
 		{
+			System.IO.Directory.CreateDirectory(path);
 			Application.persistentDataPath = path;
 			PlayerPrefs.Reload();
 		}

@@ -376,7 +376,7 @@ namespace UnityEngine
 				{
 					asset = new Texture2D(4, 4);
 				}
-				asset.name = path;
+				asset.name = Path.GetFileName(path);
 				art[key] = asset;
 			}
 			return asset;
