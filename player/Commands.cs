@@ -292,7 +292,7 @@ public static class Commands
 		}
 		if (sprite != null && sprite.color.a < 1f)
 		{
-			return " <" + sprite.CurrentSpriteName + " alpha " + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) + ">";
+			return " <" + (sprite.CurrentSpriteName + " alpha ").TrimStart() + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) + ">";
 		}
 		if (label != null && label.text.Length > 0)
 		{
