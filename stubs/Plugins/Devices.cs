@@ -102,8 +102,9 @@ public static class LocalNotifications
 
 	public static void Schedule(int id, string title, string message, int delaySeconds)
 	{
-		Pending.Add(id + ": " + title + ": " + message + " (in " + delaySeconds + " s)");
-		Host.log("notification: " + title + ": " + message + " (in " + delaySeconds + " s)");
+		string notification = title + ": " + message + " (in " + delaySeconds + " s)";
+		Pending.Add(id + ": " + notification);
+		Host.log("notification: " + notification);
 	}
 
 	public static void CancelAll()
