@@ -153,6 +153,7 @@ public static class GameScene
 			bush.animationName = "Rustle";
 			bush.goldAnimationName = "GoldRustle";
 			bush.freeAnimationName = "FreeRustle";
+			bush.audioClip = Resources.Load<AudioClip>("Sounds/Effects/UI/SFX_BushRustle");
 		});
 		made.sign.AddComponent<BoxCollider>();
 		made.sign.AddComponent<ButtonProxy>().target = go;
@@ -213,7 +214,11 @@ public static class GameScene
 		{
 			GameObject go = Obj(type.ToString(), controller.powerupPanel, -270 + 180 * (int)type, 0);
 			go.AddComponent<BoxCollider>();
-			Powerup powerup = Build.Add<Powerup>(go, delegate(Powerup p) { p.powerupType = type; });
+			Powerup powerup = Build.Add<Powerup>(go, delegate(Powerup p)
+			{
+				p.powerupType = type;
+				p.audioClip = Resources.Load<AudioClip>("Sounds/Effects/Match/SFX_Powerup_" + type);
+			});
 			Listen(go, powerup, "PowerupButtonClick");
 			powerup.countLabel.transform.parent = powerup.count.transform;
 			controller.Powerups.Add(powerup);

@@ -1067,8 +1067,8 @@ public class MatchController : MonoBehaviour
 		if (playing)
 		{
 			FreezeGame();
-			ShowPausePopup();
 			HideInfoPopup();
+			ShowPausePopup();
 		}
 	}
 
@@ -1082,8 +1082,8 @@ public class MatchController : MonoBehaviour
 		if (playing)
 		{
 			FreezeGame();
-			ShowPausePopup();
 			HideInfoPopup();
+			ShowPausePopup();
 		}
 	}
 
@@ -1328,8 +1328,8 @@ public class MatchController : MonoBehaviour
 			if (playing)
 			{
 				FreezeGame();
-				ShowPausePopup();
 				HideInfoPopup();
+				ShowPausePopup();
 			}
 
 			StoreManager.ShowMerchandising("Store");
@@ -1357,9 +1357,7 @@ public class MatchController : MonoBehaviour
 			int rndIndex = Random.Range(0, unrescuedIndices.Count);
 			int scoreIndex = unrescuedIndices[rndIndex];
 			ItemFrame itemFrame = itemFrames[scoreIndex];
-			// One short of the required score is added. AddScore reaches the target only when the
-			// item already had at least one point.
-			AddScore(itemFrame.item.collection.tile, Vector3.zero, requiredScores[scoreIndex]-1);
+			AddScore(itemFrame.item.collection.tile, Vector3.zero, requiredScores[scoreIndex]);
 		}
 	}
 
@@ -1407,8 +1405,8 @@ public class MatchController : MonoBehaviour
 			if (playing)
 			{
 				FreezeGame();
-				ShowPausePopup();
 				HideInfoPopup();
+				ShowPausePopup();
 			}
 
 			StoreManager.ShowMerchandising("Store");
@@ -1461,8 +1459,8 @@ public class MatchController : MonoBehaviour
 			if (playing)
 			{
 				FreezeGame();
-				ShowPausePopup();
 				HideInfoPopup();
+				ShowPausePopup();
 			}
 
 			StoreManager.ShowMerchandising("Store");
@@ -1503,8 +1501,8 @@ public class MatchController : MonoBehaviour
 			if (playing)
 			{
 				FreezeGame();
-				ShowPausePopup();
 				HideInfoPopup();
+				ShowPausePopup();
 			}
 
 			StoreManager.ShowMerchandising("Store");
@@ -1517,8 +1515,8 @@ public class MatchController : MonoBehaviour
 		if (playing)
 		{
 			FreezeGame();
-			ShowPausePopup();
 			HideInfoPopup();
+			ShowPausePopup();
 		}
 		
 		StoreManager.ShowMerchandising("Store");

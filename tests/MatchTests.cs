@@ -154,6 +154,11 @@ public class MatchTests
 		PlayWithPowerups(0);
 		MatchController match = Session.StartRound("OCEAN_SHELL", "JUNGLE_FROG", "HORSE_1", "DESERT_CACTUS");
 
+		Session.Tap("Match/PowerupPanel/RESCUE");
+		Host.Run(2f);
+		Assert.Single(Array.FindAll(new int[] { 0, 1, 2, 3 }, delegate(int i) { return Frame(match, i).GetValue() >= 1f; }));
+		Assert.Equal(4, PowerupManager.Get(PowerupType.RESCUE));
+
 		Session.Tap("Match/PowerupPanel/BOMB");
 		Host.Run(3f);
 		Assert.True(match.tilesRemoved >= 9);
@@ -171,17 +176,8 @@ public class MatchTests
 		Assert.Equal("110.00", Stat(match, "match_duration"));
 		Assert.Equal(4, PowerupManager.Get(PowerupType.TIME));
 
-		float[] before = new float[4];
-		for (int i = 0; i < 4; i++)
-		{
-			before[i] = Frame(match, i).GetValue();
-		}
-		Session.Tap("Match/PowerupPanel/RESCUE");
-		Host.Run(2f);
-		Assert.Single(Array.FindAll(new int[] { 0, 1, 2, 3 }, delegate(int i) { return Math.Abs(Frame(match, i).GetValue() - before[i] - 5f / 6f) < 0.001f; }));
-		Assert.Equal(4, PowerupManager.Get(PowerupType.RESCUE));
-
 		PowerupManager.Set(PowerupType.RESCUE, 0);
+		float[] before = new float[4];
 		for (int i = 0; i < 4; i++)
 		{
 			before[i] = Frame(match, i).GetValue();
@@ -191,6 +187,7 @@ public class MatchTests
 		Assert.All(new int[] { 0, 1, 2, 3 }, delegate(int i) { Assert.Equal(before[i], Frame(match, i).GetValue()); });
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<MerchandisingController>());
 		Assert.True(match.pausePopup.activeSelf);
+		Assert.Equal(0.8f, (float)typeof(MusicManager).GetField("duck", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
 		Assert.Equal(0f, Time.timeScale);
 	}
 
