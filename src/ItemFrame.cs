@@ -34,7 +34,7 @@ public class ItemFrame : MonoBehaviour {
 	public void SetItem (Item _item) {
 		item = _item;
 
-		GameObject prefab1 = (GameObject)Resources.Load (item.prefab2, typeof(GameObject));
+		GameObject prefab1 = (GameObject)Resources.Load (item.prefab, typeof(GameObject));
 		GameObject go1 = NGUITools.AddChild (item1Parent.gameObject, prefab1);
 
 		GameObject prefab2 = (GameObject)Resources.Load (item.prefab2, typeof(GameObject));
@@ -83,7 +83,7 @@ public class ItemFrame : MonoBehaviour {
 	}
 
 	public void HideFrame () {
-		item2Parent.gameObject.SetActive (true);
+		item1Parent.gameObject.SetActive (true);
 		frame.SetActive (false);
 	}
 

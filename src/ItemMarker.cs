@@ -48,7 +48,16 @@ public class ItemMarker : MonoBehaviour {
 		nameTagRare.gameObject.SetActive(false);
 		nameTagUltraRare.gameObject.SetActive(false);
 
-		nameTagRare.gameObject.SetActive(true);
+		RarityType rarity = item.GetLowestRarityType();
+		if (rarity == RarityType.Common) {
+			nameTagCommon.gameObject.SetActive(true);
+		} else if (rarity == RarityType.Uncommon) {
+			nameTagUncommon.gameObject.SetActive(true);
+		} else if (rarity == RarityType.Artifact) {
+			nameTagUltraRare.gameObject.SetActive(true);
+		} else {
+			nameTagRare.gameObject.SetActive(true);
+		}
 
 		return itemFrame;
 	}

@@ -47,6 +47,7 @@ public class ItemRescuedOverlay : MonoBehaviour
 	private RescuedItemInfo rescuedItem;
 	private int rescuedItemIndex;
 	private bool shouldRequestRating;
+	private bool videoBonusClaimed;
 
 	private bool isTakingPhoto = false;
 
@@ -158,6 +159,7 @@ public class ItemRescuedOverlay : MonoBehaviour
 		nextButton.SetActive (false);
 		addToCollectionButton.SetActive (false);
 		videoBonusButton.SetActive (false);
+		videoBonusClaimed = false;
 		
 		// destroy previous item GameObjects
 		for (int i = 0; i < itemParent.childCount; i++)
@@ -499,6 +501,7 @@ public class ItemRescuedOverlay : MonoBehaviour
 		    if (rewarded)
 		    {
 			    videoBonusButtonSprite.isEnabled = false;
+			    videoBonusClaimed = true;
 
 			    spinningCoin.Play ();
 			    spinningCoinOutline.Play ();
@@ -511,7 +514,7 @@ public class ItemRescuedOverlay : MonoBehaviour
 	
 	void HandleRewardedVideoAdIsReady ()
 	{
-        if (IsGameRewardingItems)
+        if (IsGameRewardingItems && !videoBonusClaimed)
         {
 		    videoBonusButtonSprite.isEnabled = true;
         }

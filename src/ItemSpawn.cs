@@ -32,11 +32,11 @@ public class ItemSpawn : MonoBehaviour
 	{
 		if (!items.ContainsKey (item))
 		{
-			// Items without a tk2d sprite are skipped and never cached, so the instance is left in
-			// the scene.
+			// Items without a tk2d sprite are skipped and never cached, so the instance is destroyed.
 			GameObject obj = (GameObject)Instantiate (Resources.Load(item.prefab));
 			tk2dBaseSprite sprite = obj.GetComponentInChildren<tk2dBaseSprite> ();
 			if (sprite == null) {
+				Destroy (obj);
 				yield break;
 			}
 			PlaySoundOnce playSoundOnce = sprite.gameObject.AddComponent<PlaySoundOnce> ();

@@ -36,16 +36,19 @@ public class ItemSpawnController : MonoBehaviour
 			float duration = 2f;
 			float popOutDuration = 0.6f;
 
+			// The spacing stays below the count of items that may pop, so one of them always can.
+			int eligible = items.FindAll (delegate(Item i) { return !i.shouldNotPopup && i.key != "MONEY" && CollectionManager.IsUnlocked (i.collection); }).Count;
+			int spacing = Mathf.Min (GameVariablesManager.GetManager ().GetValueOrDefault<int> (GameVariableID.MainMenu_NumberOfSpawnsRequiredBeforeShowingSameItemAgain, 5), eligible - 1);
+
 			Item item = null;
-			// Keeps rerolling one candidate per frame until no rule rejects it; if every item is
-			// rejected this never exits.
+			// Keeps rerolling one candidate per frame until no rule rejects it.
 			while (item == null ||
 			       // find rules to prevent spawning
 			       item.shouldNotPopup ||
 			       !CollectionManager.IsUnlocked (item.collection) ||
 			       (item.key == "HORSE_3" && UnityEngine.Random.Range (0, 100) <= 60) ||
 			       (item.key == "MONEY" && (spawn.ContainsKey (item) ? (itemsSpawned - spawn [item]) : itemsSpawned) < GameVariablesManager.GetManager ().GetValueOrDefault<int> (GameVariableID.MainMenu_MoneyBagMinimumItemSpawn, 25)) || 
-			       (spawn.ContainsKey (item) && (itemsSpawned - spawn [item]) < GameVariablesManager.GetManager ().GetValueOrDefault<int> (GameVariableID.MainMenu_NumberOfSpawnsRequiredBeforeShowingSameItemAgain, 5)))
+			       (spawn.ContainsKey (item) && (itemsSpawned - spawn [item]) < spacing))
 			{
 				item = items [UnityEngine.Random.Range (0, items.Count)];
 				yield return null;

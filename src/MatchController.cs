@@ -103,11 +103,12 @@ public class MatchController : MonoBehaviour
 		CreateParticles();
 	}
 	
-	void Destroy()
+	void OnDestroy()
 	{
 		// Unsubscribe to PowerupManager events
 		PowerupManager.powerupSpent -= PowerupSpent;
 		StoreManager.storeVisited -= StoreVisited;
+		StoreManager.storeVisitFailed -= StoreVisitFailed;
 
 		// Unsubscribe to powerup clicked event
 		foreach (Powerup powerup in Powerups)
@@ -336,6 +337,7 @@ public class MatchController : MonoBehaviour
 
 		totalScore = 0;
 		tilesRemoved = 0;
+		firstMoveTime = 0;
 		
 		powerupBombUsed = 0;
 		powerupShuffleUsed = 0;
@@ -538,9 +540,14 @@ public class MatchController : MonoBehaviour
 					}
 				}
 
+				// A player with no such item yet draws from every unlocked item a mystery may be.
+				if (allItems.Count == 0)
+				{
+					allItems = CollectionDataManager.GetAllItems().FindAll(delegate(Item item) { return !item.cantBeMysteryItem && CollectionManager.IsUnlocked(item.collection); });
+				}
+
 				// Items won this round are removed from the pool so the mystery does not duplicate
-				// them. The pool is never emptied by this, though it can already be empty before
-				// this step, and Random.Range would then hand index 0 to an empty list.
+				// them. The pool is never emptied by this.
 				for (int j = 0; j < itemsWon.Count; ++j)
 				{
 					Item item = itemFrames[itemsWon[j]].item;

@@ -26,8 +26,7 @@ public class StartPopup : MonoBehaviour
 
     private IEnumerator Drop()
     {
-        // Guards against a second Show restarting the sequence while one is running; Hide stops
-        // the coroutine without clearing this flag.
+        // Guards against a second Show restarting the sequence while one is running.
         if (isAnimating)
         {
             yield break;
@@ -90,6 +89,7 @@ public class StartPopup : MonoBehaviour
     public void Hide()
     {
         StopCoroutine("Drop");
+        isAnimating = false;
         gameObject.SetActive(false);
     }
 }

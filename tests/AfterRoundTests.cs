@@ -48,6 +48,10 @@ public class AfterRoundTests
 	[Fact]
 	public void AMysteryOpensOnASwipeAsACollectedItemAndArmsTheRatingPrompt()
 	{
+		Session.Play();
+		Session.StartRound("MYSTERY");
+		Assert.Equal("Swipe the box!", EndRound(MatchItemType.Ocean).itemName.text);
+
 		Session.Start();
 		Session.FinishTutorial();
 		Session.Collect(1, "WINTER_SEAL");

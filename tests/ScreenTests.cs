@@ -184,6 +184,9 @@ public class ScreenTests
 		Assert.Equal("Item_Park_Items_Chosen", TutorialManager.GetCurrentTutorial());
 		Assert.True(Session.Find("ItemFinder/ItemParkItemsChosenTutorial").activeSelf);
 		Assert.Equal("SPRING_SKIRT", Picks(Session.Screen<ItemFinderController>())[0]);
+		Assert.Equal("SPRING_SKIRT(Clone)", Session.Find("ItemFinder/ItemLocation0/itemParent/ItemFrame(Clone)/item1Parent").transform.GetChild(0).name);
+		Assert.True(Session.Find("ItemFinder/ItemLocation0/nameTag/nameTagCommon").activeSelf);
+		Assert.False(Session.Find("ItemFinder/ItemLocation0/nameTag/nameTagRare").activeSelf);
 	}
 
 	[Fact]

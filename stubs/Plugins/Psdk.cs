@@ -1,8 +1,8 @@
 // Stand-in for the TabTale PSDK (ad and analytics services): setup succeeds and the PSDK becomes
 // ready; each analytics event prints one line; a rewarded ad is ready and, shown, closes rewarded a
-// moment later; interstitial locations are ready, shown, then closed; the banner shows and hides
-// with a fixed height. No ad is fetched or shown: each banner show and hide and each interstitial
-// shown prints one line.
+// moment later, then the next one is ready; interstitial locations are ready, shown, then closed;
+// the banner shows and hides with a fixed height. No ad is fetched or shown: each banner show and
+// hide and each interstitial shown prints one line.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -209,6 +209,10 @@ namespace TabTale.Plugins.PSDK
 				if (events.onRewardedAdDidClosedWithResultEvent != null)
 				{
 					events.onRewardedAdDidClosedWithResultEvent(true);
+				}
+				if (events.onRewardedAdIsReadyEvent != null)
+				{
+					events.onRewardedAdIsReadyEvent();
 				}
 			});
 			return true;
