@@ -56,8 +56,7 @@ public class CollectionCell : MonoBehaviour {
 			}
 		}
 		puzzle.SetPhoto( collection.photoThumbnail );
-		// The returned enumerator is never iterated, so this call does not run Refresh's body.
-		Refresh( false );
+		StartCoroutine( Refresh( false ) );
 	}
 
 	/// <summary>

@@ -78,9 +78,18 @@ public class CollectionDataManager : ItemRescueSingletonBehaviour
                 {
                     foreach (var collection in collectionsDefintionsData.Entries)
                     {
-                        // Entries are appended, so a second successful load duplicates collections
-                        // and items already present.
-                        collections.Add(collection);
+                        // A collection already present is replaced in place, with its items, so a
+                        // later load updates it.
+                        int index = collections.FindIndex(delegate(Collection c) { return c.key == collection.key; });
+                        if (index >= 0)
+                        {
+                            items.RemoveAll(delegate(Item item) { return item.collection == collections[index]; });
+                            collections[index] = collection;
+                        }
+                        else
+                        {
+                            collections.Add(collection);
+                        }
                         if (collection.items != null)
                             items.AddRange(collection.items);
                     }

@@ -162,7 +162,7 @@ public class CollectionManager {
 		int numCompleted = 0;
 		List<Collection> collections = CollectionDataManager.GetAllCollections();
 		foreach (Collection collection in collections) {
-			if (IsUnlocked(collection)) {
+			if (HasCompletionReward(collection) || HasCollectedCompletionReward(collection)) {
 				numCompleted++;
 			}
 		}
@@ -179,7 +179,10 @@ public class CollectionManager {
 			}
 		}
 		
-		// With no collections this is 0f/0f, which is NaN.
+		// With no collections nothing is collected.
+		if (collections.Count == 0) {
+			return 0f;
+		}
 		return (float)numCollected / (float)collections.Count;
 	}
 

@@ -277,7 +277,7 @@ public class ItemCell : MonoBehaviour
 		
 		yield return new WaitForSeconds(0.3f);
 		
-		frame.gameObject.SetActive(true);
+		frame.gameObject.SetActive(false);
 	}
 	
 	public void PlayStarAnimation()

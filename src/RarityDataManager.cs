@@ -67,10 +67,20 @@ public class RarityDataManager : ItemRescueSingletonBehaviour
             {
                 if (rarityDefintionsData.Entries != null && rarityDefintionsData.Entries.Count > 0)
                 {
-                    // Entries are appended, never replaced, so loading a second time adds
-                    // duplicates to both the flat list and the buckets.
                     foreach (Rarity rarityEntry in rarityDefintionsData.Entries)
                     {
+                        // An entry already loaded under the same id is replaced, in the flat list
+                        // and in every bucket.
+                        Rarity loaded = _allRarity.Find(delegate(Rarity r) { return r.id == rarityEntry.id; });
+                        if (loaded != null)
+                        {
+                            _allRarity.Remove(loaded);
+                            foreach (List<Rarity> bucket in _rarityMap.Values)
+                            {
+                                bucket.Remove(loaded);
+                            }
+                        }
+
                         // Add to the "all" list
                         _allRarity.Add(rarityEntry);
 
@@ -235,22 +245,22 @@ public class RarityDataManager : ItemRescueSingletonBehaviour
         foreach (Rarity rarity in availableRarity)
         {
             float poolAmmount = 0.0f;
-            // Only exact single-flag values are weighted; an entry with a combined mask gets zero
-            // weight and can never be drawn.
-            switch (rarity.rarity)
+            // An entry with several tier flags is weighted once for each of them.
+            if ((rarity.rarity & RarityType.Common) == RarityType.Common)
             {
-                case RarityType.Common:
-                    poolAmmount += rarity.PoolRange(commonPercentage);
-                    break;
-                case RarityType.Uncommon:
-                    poolAmmount += rarity.PoolRange(uncommonPercentage);
-                    break;
-                case RarityType.Rare:
-                    poolAmmount += rarity.PoolRange(rarePercentage);
-                    break;
-                case RarityType.Artifact:
-                    poolAmmount += rarity.PoolRange(artifactPercentage);
-                    break;
+                poolAmmount += rarity.PoolRange(commonPercentage);
+            }
+            if ((rarity.rarity & RarityType.Uncommon) == RarityType.Uncommon)
+            {
+                poolAmmount += rarity.PoolRange(uncommonPercentage);
+            }
+            if ((rarity.rarity & RarityType.Rare) == RarityType.Rare)
+            {
+                poolAmmount += rarity.PoolRange(rarePercentage);
+            }
+            if ((rarity.rarity & RarityType.Artifact) == RarityType.Artifact)
+            {
+                poolAmmount += rarity.PoolRange(artifactPercentage);
             }
             totalPool += poolAmmount;
         }
@@ -273,20 +283,21 @@ public class RarityDataManager : ItemRescueSingletonBehaviour
         foreach (Rarity rarity in availableRarity)
         {
             float poolAmmount = 0.0f;
-            switch (rarity.rarity)
+            if ((rarity.rarity & RarityType.Common) == RarityType.Common)
             {
-                case RarityType.Common:
-                    poolAmmount += rarity.PoolRange(commonPercentage);
-                    break;
-                case RarityType.Uncommon:
-                    poolAmmount += rarity.PoolRange(uncommonPercentage);
-                    break;
-                case RarityType.Rare:
-                    poolAmmount += rarity.PoolRange(rarePercentage);
-                    break;
-                case RarityType.Artifact:
-                    poolAmmount += rarity.PoolRange(artifactPercentage);
-                    break;
+                poolAmmount += rarity.PoolRange(commonPercentage);
+            }
+            if ((rarity.rarity & RarityType.Uncommon) == RarityType.Uncommon)
+            {
+                poolAmmount += rarity.PoolRange(uncommonPercentage);
+            }
+            if ((rarity.rarity & RarityType.Rare) == RarityType.Rare)
+            {
+                poolAmmount += rarity.PoolRange(rarePercentage);
+            }
+            if ((rarity.rarity & RarityType.Artifact) == RarityType.Artifact)
+            {
+                poolAmmount += rarity.PoolRange(artifactPercentage);
             }
 
             // Each entry owns the half-open span [tableMin, tableMin+weight); with weights 30 and

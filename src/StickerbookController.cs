@@ -52,19 +52,21 @@ public class StickerbookController : MonoBehaviour, AutoRotateBlocker
     }
 
     /// <summary>
-    /// The tutorial panel and store events subscribed in Awake stay subscribed after destroy.
+    /// The tutorial panel events subscribed in Awake go with the panels.
     /// </summary>
     private void OnDestroy()
     {
         OrientationManager.orientationChanged -= OrientationChanged;
         OrientationManager.RemoveBlocker(this);
+        StoreManager.storeVisited -= StoreVisited;
+        StoreManager.storeVisitFailed -= StoreVisitFailed;
     }
 
     private void LateUpdate()
     {
-        // Cells are shown or hidden only while this screen is the centred one; cells is null until
-        // LoadCollections has run.
-        if (!ScreenController.GetScreenController().IsCameraCentered(gameObject))
+        // Cells are shown or hidden only while this screen is the centred one, once LoadCollections
+        // has made them.
+        if (cells == null || !ScreenController.GetScreenController().IsCameraCentered(gameObject))
         {
             return;
         }
@@ -493,6 +495,7 @@ public class StickerbookController : MonoBehaviour, AutoRotateBlocker
         {
             yield return null;
         }
+        collections = new List<Collection>(collections);
 
         for (int i = 0; i < collections.Count; i++)
         {

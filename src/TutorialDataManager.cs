@@ -62,7 +62,19 @@ public class TutorialDataManager : ItemRescueSingletonBehaviour
             {
                 if (tutorialDefinitionsData.Entries != null && tutorialDefinitionsData.Entries.Count > 0)
                 {
-                    tutorials.AddRange(tutorialDefinitionsData.Entries);
+                    // A step already present is replaced in place, so a later load updates it.
+                    foreach (TutorialDefinition tutorial in tutorialDefinitionsData.Entries)
+                    {
+                        int index = tutorials.FindIndex(delegate(TutorialDefinition t) { return t.id == tutorial.id; });
+                        if (index >= 0)
+                        {
+                            tutorials[index] = tutorial;
+                        }
+                        else
+                        {
+                            tutorials.Add(tutorial);
+                        }
+                    }
                     _currentDefinitionsTimestamp = tutorialDefinitionsData.UpdateTimestamp;
                     TutorialsDataLoaded = true;
 

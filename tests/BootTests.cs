@@ -21,6 +21,13 @@ public class BootTests
 		Assert.Equal(20f, GameVariablesManager.GetManager().GetValueOrDefault<float>(GameVariableID.Match_TimePowerupAdditionalTime, 20f));
 		List<string> steps = TutorialDataManager.GetAllTutorials().ConvertAll(delegate(TutorialDefinition t) { return t.id; });
 		Assert.Equal(new string[] { "Intro", "Item_Park", "Item_Park_Items_Chosen", "Match_Move_Tile", "Match_Move_Tile_Anywhere", "Item_Rescued", "Store_Info", "End" }, steps);
+
+		new GameObject("Reload").AddComponent<LoadDefinitions>().Load();
+		Host.Run(1f);
+		Assert.Equal(38, CollectionDataManager.GetAllItems().Count);
+		Assert.Equal(10, CollectionDataManager.GetAllCollections().Count);
+		Assert.Equal(9, RarityDataManager.GetListOfRarity(RarityType.Common).Count);
+		Assert.Equal(8, TutorialDataManager.GetAllTutorials().Count);
 	}
 
 	[Fact]
