@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class AndroidPhotoSave{ 
 	/// <summary>
-	/// Registers the file at path in the media store as a PNG. The same timestamp fills all three
-	/// date columns.
+	/// Registers the file at path in the media store as a PNG. The same moment fills all three
+	/// date columns, DATE_TAKEN in milliseconds and the other two in seconds.
 	/// </summary>
 	public static void SaveToPhotos(string path, string title, string displayName, string description) {
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"); 
@@ -19,6 +19,7 @@ public class AndroidPhotoSave{
 		// Whole seconds since the Unix epoch, boxed as java.lang.Integer so ContentValues stores a
 		// number.
 		AndroidJavaObject integerObject = new AndroidJavaObject("java.lang.Integer", Timestamp());
+		AndroidJavaObject millisecondsObject = new AndroidJavaObject("java.lang.Long", Timestamp() * 1000L);
 		AndroidJavaObject uri = null;
 
 		try {
@@ -35,7 +36,7 @@ public class AndroidPhotoSave{
 			if (!IsStringNull(DISPLAY_NAME))  ContentValues.Call("put", DISPLAY_NAME, displayName);
 			if (!IsStringNull(DESCRIPTION))   ContentValues.Call("put", DESCRIPTION, description);
 			if (!IsStringNull(DATE_ADDED))    ContentValues.Call("put", DATE_ADDED, integerObject);
-			if (!IsStringNull(DATE_TAKEN))    ContentValues.Call("put", DATE_TAKEN, integerObject);
+			if (!IsStringNull(DATE_TAKEN))    ContentValues.Call("put", DATE_TAKEN, millisecondsObject);
 			if (!IsStringNull(DATE_MODIFIED)) ContentValues.Call("put", DATE_MODIFIED, integerObject);
 			if (!IsStringNull(MIME_TYPE))       ContentValues.Call("put", MIME_TYPE, "image/png");
 			if (!IsStringNull(DATA))          ContentValues.Call("put", DATA, path);                      
@@ -65,6 +66,7 @@ public class AndroidPhotoSave{
             contentResolver.Dispose();
 			ContentValues.Dispose();
 			integerObject.Dispose();
+			millisecondsObject.Dispose();
 			if (uri != null) uri.Dispose();
 		}
 	}

@@ -64,7 +64,7 @@ public class CoinDisplay : MonoBehaviour {
 				}
 				// An ended or cancelled flight still moves its value from promised to real, so
 				// coins are not lost when a curve goes away.
-				if( coin.timeElapsed >= coin.duration || curve == null || coin.landscapeCurve == null || coin.portraitCurve == null ){
+				if( coin.timeElapsed >= coin.duration || curve == null ){
 					coin.gameObject.SetActive( false );
 					coin.animating = false;
 					AddCoinValue( coin.value );

@@ -12,7 +12,7 @@ public abstract class ItemRescueSingletonBehaviour : MonoBehaviour
     {
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         _shuttingDown = true;
     }

@@ -94,18 +94,19 @@ public class SoundManager
             source.Stop();
         }
 
-        // StopAll leaves the manager paused, so sounds played afterwards stay queued until Resume
-        // is called.
-        paused = true;
+        // Nothing is held paused after a stop, so sounds played afterwards are heard at once.
+        paused = false;
     }
 
     public static void Pause()
     {
         SoundManager.CreateInstance();
 
-        // Clearing first drops anything queued while paused; calling Pause twice in a row
-        // therefore loses those queued sounds.
-        pausedAudioSources.Clear();
+        // A second Pause in a row keeps what the first one paused or queued.
+        if (!paused)
+        {
+            pausedAudioSources.Clear();
+        }
         for (int i = 0; i < audioSourcePool.Count; i++)
         {
             AudioSource source = audioSourcePool[i];

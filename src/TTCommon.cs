@@ -437,11 +437,19 @@ public class TTCommon : MonoBehaviour {
             if (service != null) {
 				try {
 					var price = item.localizedPriceString;
-					// Only digits and '.' are kept from the localized price, so "$1.99" becomes
-					// "1.99" before it goes to AppsFlyer along with the ISO currency code. Any
-					// exception here is logged and swallowed so that a bad price string cannot
-					// break purchase handling.
-					var str = new string(price.Where(itemc => Char.IsDigit(itemc) || itemc == '.').ToArray());
+					// Only digits and the decimal point are kept from the localized price, so "$1.99"
+					// and "1,99 €" become "1.99" before it goes to AppsFlyer along with the ISO
+					// currency code. The last mark is the decimal point when one or two digits
+					// follow it; any other mark groups digits, as in "¥1,200". Any exception here
+					// is logged and swallowed so that a bad price string cannot break purchase
+					// handling.
+					var str = new string(price.Where(itemc => Char.IsDigit(itemc) || itemc == '.' || itemc == ',').ToArray());
+					int mark = str.LastIndexOfAny(new char[] { '.', ',' });
+					int decimals = mark < 0 ? 0 : str.Length - 1 - mark;
+					str = str.Replace(",", "").Replace(".", "");
+					if (decimals > 0 && decimals <= 2) {
+						str = str.Insert(str.Length - decimals, ".");
+					}
 					service.ReportPurchase(str, item.isoCurrencySymbol);
 					DebugLog("AppsFlyer::ReportPurchase \u00AD " + str + " " + item.isoCurrencySymbol);
 				}
