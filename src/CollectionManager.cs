@@ -112,7 +112,7 @@ public class CollectionManager {
 				return null;
 			}
 			else {
-				IList counts = (IList)(GameVariablesManager.GetManager().GetRawValue(GameVariableID.Collection_RepeatedRescue, null));
+				IList counts = (IList)GameVariablesManager.GetManager().GetRawValue(GameVariableID.Collection_RepeatedRescue, null);
 				IList rewards = item.repeatedRescueReward;
 				// Thresholds and rewards are parallel lists, so they must be the same length.
 				// Unboxing with (int) needs each element boxed as an int.
@@ -219,7 +219,7 @@ public class CollectionManager {
 			SetHasCompletionReward(item.collection);
 		}
 
-		IList counts = (IList)(GameVariablesManager.GetManager().GetRawValue(GameVariableID.Collection_RepeatedRescue, null));
+		IList counts = (IList)GameVariablesManager.GetManager().GetRawValue(GameVariableID.Collection_RepeatedRescue, null);
 		if (counts != null) {
 			for (int i = 0; i < counts.Count; ++i) {
 				// Needs an exact match. Jumping from 4 to 6 past a threshold of 5 offers nothing.

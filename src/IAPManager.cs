@@ -9,7 +9,7 @@ public class IAPManager
     public static bool HasIAP(string name)
     {
         // Any nonzero value means owned. These keys bypass the CollectionManager cache.
-        return (ValPlayerPrefs.GetInt(("IAP_" + name), 0) != 0);
+        return (ValPlayerPrefs.GetInt("IAP_" + name, 0) != 0);
     }
 
     public static void UnlockIAP(string name)

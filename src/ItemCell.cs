@@ -35,7 +35,7 @@ public class ItemCell : MonoBehaviour
         // component lets dragging on a tile scroll the list.
         BoxCollider collider = this.gameObject.AddComponent<BoxCollider>();
         collider.size = new Vector3(240, 240, 1);
-        UIDragScrollView scrollView = this.gameObject.AddComponent<UIDragScrollView>();
+        this.gameObject.AddComponent<UIDragScrollView>();
 	}
 	
 	public void LoadItem(Item _item)

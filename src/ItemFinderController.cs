@@ -101,7 +101,7 @@ public class ItemFinderController : MonoBehaviour {
 
 	public void SetTutorialGameObjects() {
 
-		System.String tutorialId = TutorialManager.GetCurrentTutorial();
+		string tutorialId = TutorialManager.GetCurrentTutorial();
 		if (tutorialId == "Intro" ) {
 			firstStepTutorialHand.SetActive( true );
 		}
@@ -109,7 +109,7 @@ public class ItemFinderController : MonoBehaviour {
 
 
 	public void StartTutorial() {
-		System.String tutorialId = TutorialManager.GetCurrentTutorial();
+		string tutorialId = TutorialManager.GetCurrentTutorial();
 		if( tutorialId != "Intro" )
 			return;
 

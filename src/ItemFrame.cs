@@ -35,13 +35,13 @@ public class ItemFrame : MonoBehaviour {
 		item = _item;
 
 		GameObject prefab1 = (GameObject)Resources.Load (item.prefab, typeof(GameObject));
-		GameObject go1 = NGUITools.AddChild (item1Parent.gameObject, prefab1);
+		NGUITools.AddChild (item1Parent.gameObject, prefab1);
 
 		GameObject prefab2 = (GameObject)Resources.Load (item.prefab2, typeof(GameObject));
-		GameObject go2 = NGUITools.AddChild (item2Parent.gameObject, prefab2);
+		NGUITools.AddChild (item2Parent.gameObject, prefab2);
 
 		GameObject prefab3 = (GameObject)Resources.Load (item.collection.icon, typeof(GameObject));
-		GameObject go3 = NGUITools.AddChild (iconParent.gameObject, prefab3);
+		NGUITools.AddChild (iconParent.gameObject, prefab3);
 
 		progressBar.clippedSpriteBar.color = item.collection.color;
 	}

@@ -130,7 +130,7 @@ public class MatchController : MonoBehaviour
 	{
 		// load up the item prefab
 		string itemString = ValPlayerPrefs.GetString("TutorialItemKeys", string.Empty);
-		System.Collections.IList itemStrings = (Json.Decode(itemString) as System.Collections.IList);
+		System.Collections.IList itemStrings = Json.Decode(itemString) as System.Collections.IList;
 		List<ItemFrame> itemFrames = new List<ItemFrame>();
 		foreach (var item in itemStrings)
 		{
@@ -283,7 +283,7 @@ public class MatchController : MonoBehaviour
 	
 	public bool Restore()
 	{
-		List<ItemFrame> itemFrames = GameBoardManager.ItemFramesFromSavedGame((this));
+		List<ItemFrame> itemFrames = GameBoardManager.ItemFramesFromSavedGame(this);
 		if(itemFrames != null){
 			Setup(itemFrames, true);
 			scores = new List<float>(GameBoardManager.GetGameBoard().scores);
@@ -1282,16 +1282,16 @@ public class MatchController : MonoBehaviour
 			
 				switch (powerup.powerupType)
 				{
-					case (PowerupType.BOMB):
+					case PowerupType.BOMB:
 						BombTile(powerup);
 						break;
-					case (PowerupType.RESCUE):
+					case PowerupType.RESCUE:
 						RescueRandomItem();
 						break;
-					case (PowerupType.SHUFFLE):
+					case PowerupType.SHUFFLE:
 						ShuffleAllTiles(powerup);
 						break;
-					case (PowerupType.TIME):
+					case PowerupType.TIME:
 						ExtendTime(powerup);
 						break;
 					default:
@@ -1305,13 +1305,13 @@ public class MatchController : MonoBehaviour
 	{
 		switch (powerupType)
 		{
-			case (PowerupType.BOMB):
+			case PowerupType.BOMB:
 				powerupBombUsed++;
 				break;
-			case (PowerupType.SHUFFLE):
+			case PowerupType.SHUFFLE:
 				powerupShuffleUsed++;
 				break;
-			case (PowerupType.TIME):
+			case PowerupType.TIME:
 				powerupTimeUsed++;
 				break;
 			default:
@@ -1444,7 +1444,7 @@ public class MatchController : MonoBehaviour
 			GameObject add_time	= Instantiate(prefab) as GameObject;
 			if (add_time != null)
 			{
-				add_time.transform.parent		= ((timerProgressBar)).gameObject.transform;
+				add_time.transform.parent		= timerProgressBar.gameObject.transform;
 				add_time.transform.localPosition= Vector3.zero;
 				Vector3 position				= add_time.transform.localPosition;
 				position.x						-= 1;

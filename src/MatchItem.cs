@@ -215,7 +215,7 @@ public class MatchItem  {
 		}
 
 		foreach (tk2dTextMesh t in textMesh) {
-			t.text = ("+" + score.ToString ());
+			t.text = "+" + score.ToString ();
 			t.Commit ();
 		}
 

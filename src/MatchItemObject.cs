@@ -297,7 +297,7 @@ public class MatchItemObject : MonoBehaviour
     private void HighlightItem()
     {
         GameObject diamondHighLight = (GameObject)Resources.Load("Prefabs/Items/ItemHighlight", typeof(GameObject));
-        itemHighlight = (GameObject)NGUITools.AddChild(this.gameObject, diamondHighLight);
+        itemHighlight = NGUITools.AddChild(this.gameObject, diamondHighLight);
         itemHighlight.transform.localPosition = Vector3.zero;
 
         var particleSysArray = itemHighlight.GetComponentsInChildren<ParticleSystem>();

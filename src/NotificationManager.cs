@@ -40,7 +40,7 @@ public class NotificationManager : ItemRescueSingletonBehaviour
             _instance = ItemRescueManagers.GetContainer().GetContainerComponent<NotificationManager>();
         }
         
-        return(_instance);
+        return _instance;
     }
 
 
