@@ -5,7 +5,7 @@ public static class CrossPromoManager
 	public static bool ShowCatalog(string entryName)
 	{
 		// Always reports success once the shelf is requested.
-		TTCommon.Instance.ShowAppShelf("moreApps");
+		TTCommon.Instance.ShowAppShelf(TTCommon.kMoreAppsKey);
 		return true;
 	}
 }

@@ -328,7 +328,7 @@ public class StickerbookController : MonoBehaviour, AutoRotateBlocker
         // We only want to show the interstitial ad after all the tutorial panels are cleared.
         if (TutorialManager.HasFinishedTutorial() && TTCommon.Instance != null && !Game.AreAdsDisabled())
         {
-            TTCommon.Instance.ShowInterstitial("sceneTransitions");
+            TTCommon.Instance.ShowInterstitial(TTCommon.kInterstitialKey);
         }
     }
 
